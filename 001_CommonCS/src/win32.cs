@@ -1,0 +1,10 @@
+namespace CommonCS
+{
+	/// <summary>
+	/// Empty class with no members.
+	/// </summary>
+	class Win32
+	{
+	}
+
+}
