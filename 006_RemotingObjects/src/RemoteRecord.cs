@@ -55,9 +55,9 @@ namespace RemotingObjects
             {
                 foreach (SoundSegment seg in instance.Record.Segments)
                 {
-                    if (seg.Status == SoundSegment.StatusEnum.created)
+                    if (seg.Status == SoundSegment.StatusEnum.NotStarted)
                     {
-                        instance.Record.Segments[i].Status = SoundSegment.StatusEnum.recognizing;
+                        instance.Record.Segments[i].Status = SoundSegment.StatusEnum.Started;
                         instance.RecordChanged();
                         return new RemoteSegment(seg, instance, i);
                     }

@@ -10,11 +10,9 @@ using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
 
-using AviFile;
 using RemotingObjects;
 using CommonCS;
 using GraphSound;
-using OpenLicense;
 using SoundUtils;
 
 namespace StenographyClient
