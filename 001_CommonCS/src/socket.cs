@@ -28,7 +28,8 @@ namespace CommonCS
         private int port = ClientConfig.ServerPort;
 
         /// <summary>
-        /// These events are never reset here, so once set, later waits on them return at once.
+        /// connectDone is reset before each connect; sendDone and receiveDone are never reset, so
+        /// once set, later waits on them return at once.
         /// </summary>
         public ManualResetEvent connectDone = new ManualResetEvent(false);
         public ManualResetEvent sendDone = new ManualResetEvent(false);
@@ -53,6 +54,7 @@ namespace CommonCS
                 System.Net.IPEndPoint remoteEP = new System.Net.IPEndPoint(ipAddress,port);
                 // The socket is IPv4 only, so an IPv6 first address would fail to connect.
                 client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                connectDone.Reset();
                 client.BeginConnect( remoteEP,new AsyncCallback(ConnectCallback), client);
 	            // The wait is not checked, so after ten seconds the method returns whether or not
 	            // the connection succeeded, and callers then use the socket anyway.

@@ -61,19 +61,17 @@ namespace SoundUtils {
 		public SoundPlayer(MySound Snd, Form parentForm, int Volume, int Frequency) {
 			lSound = Snd;
 			parent = parentForm;
-			// Runs before lVolume and lFrequency are set, so the buffer gets their previous values
-			// (0). The passed values reach the buffer only when the Volume or Frequency property
-			// is set later.
-			InitializePlayer();
+			// Stored before the buffer is made, so it starts with the values passed.
 			lVolume = Volume;
 			lFrequency = Frequency;
+			InitializePlayer();
 		}
 		public SoundPlayer(SoundSegment Sgmt, Form parentForm, int Volume, int Frequency) {
 			lSound = Sgmt.Sound;
 			parent = parentForm;
-			InitializePlayer();
 			lVolume = Volume;
 			lFrequency = Frequency;
+			InitializePlayer();
 		}
 
 		/// <summary>

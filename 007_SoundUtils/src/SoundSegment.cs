@@ -151,7 +151,7 @@ namespace SoundUtils {
             {
 				for (int j = 0; j < Snd.NByteSempl; j++)
                 {
-					if (NewIndex + j < (End - Start) * Snd.NByteSempl)
+					if (NewIndex + j < NewSound.Length)
 						NewSound[NewIndex + j] = Snd.SoundArray[i * Snd.NByteSempl + j + 44];
 				}
 				NewIndex = NewIndex + Snd.NByteSempl;
@@ -188,7 +188,7 @@ namespace SoundUtils {
 				x = BitConverter.GetBytes(intArray[i - Start]);
 				for (int j = 0; j < Snd.NByteSempl; j++)
 				{
-					if (NewIndex + j < (End - Start) * Snd.NByteSempl)
+					if (NewIndex + j < NewSound.Length)
 						NewSound[NewIndex + j] = x[j];
 				}
 				NewIndex = NewIndex + Snd.NByteSempl;

@@ -167,6 +167,8 @@ namespace SoundUtils
                     // with a codepage 1251 font table.
                     if (string.IsNullOrEmpty(rtftext))
                         temp.Rtf = @"{\rtf1\ansi\ansicpg1251\deff0{\fonttbl{\f0\fnil\fcharset204 Microsoft Sans Serif;}}" + plaintext + "}";
+                    else
+                        temp.Rtf = rtftext;
                     // The segment has no sound yet, so the Volume setter's rescaling does nothing
                     // here and only the value is stored.
                     temp.Volume = segmentVolume;
@@ -225,9 +227,9 @@ namespace SoundUtils
                     XmlElement end = XMLDoc.CreateElement("end");
                     end.InnerText = item.End.ToString();
                     XmlElement text = XMLDoc.CreateElement("text");
-                    text.InnerText = item.Rtf;
-                    XmlElement plaintext = XMLDoc.CreateElement("plain");
-                    plaintext.InnerText = item.PlainText;
+                    text.InnerText = item.PlainText;
+                    XmlElement rtf = XMLDoc.CreateElement("rtf");
+                    rtf.InnerText = item.Rtf;
                     XmlElement status = XMLDoc.CreateElement("status");
                     status.InnerText = item.Status.ToString();
                     
@@ -237,7 +239,7 @@ namespace SoundUtils
                     Segment.AppendChild(begin);
                     Segment.AppendChild(end);
                     Segment.AppendChild(text);
-                    Segment.AppendChild(plaintext);
+                    Segment.AppendChild(rtf);
                     Segment.AppendChild(status);
                     Segment.AppendChild(volume);
                     root.AppendChild(Segment);

@@ -5,11 +5,12 @@ namespace DSP
     public class RecognitionEngine
     {
         /// <summary>
-        /// Always returns null.
+        /// The MFCC-with-pitch feature vector of the signal: the cepstral vector with the mean F0
+        /// after it.
         /// </summary>
         public static double[] FeatureVectorMFCCPitch(int[] signal)
         {
-            return null;
+            return new MFCC(signal).CepstralVectorWithPitch();
         }
     }
 

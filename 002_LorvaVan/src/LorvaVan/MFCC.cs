@@ -180,9 +180,9 @@ namespace LorvaVan
 
         private void CalculateF()
         {
-            // freq and FilterBank are static and built only once. Later instances with a different
-            // FFT length or sampling rate reuse the first instance's tables.
-            if (freq != null && freq.Length > 0) return;
+            // freq and FilterBank are static, shared by all instances, and built again whenever an
+            // instance has another FFT length than the one they were built for.
+            if (FilterBank != null && FilterBank.GetLength(1) == FFT_Length) return;
 
             freq = new double[CepstrumOrder + 2];
 
@@ -198,7 +198,7 @@ namespace LorvaVan
 
         private void CalculateH()
         {
-            if (FilterBank != null && FilterBank.Length > 0) return;
+            if (FilterBank != null && FilterBank.GetLength(1) == FFT_Length) return;
 
 
             FilterBank = new double[CepstrumOrder, FFT_Length];

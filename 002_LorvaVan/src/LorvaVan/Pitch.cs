@@ -159,11 +159,11 @@ namespace LorvaVan
                 if (start < 0) return 0;
                 if (end >= datalen) return 0;
                 int j = 0;
+                // FWindow is reused from frame to frame, so it is cleared first: only the first
+                // nsamp_window entries are written here, and the padding must be zero.
+                Array.Clear(FWindow, 0, FWindow.Length);
                 for (long i = start; j < nsamp_window; i++)
                 {
-                    // FWindow is reused from frame to frame. Only the first nsamp_window entries
-                    // are written here, so the padding keeps whatever the previous frame's
-                    // transforms left in it.
                     FWindow[j] = (Data[i] - mean) * HannWindow[j];
                     j++;
                 }

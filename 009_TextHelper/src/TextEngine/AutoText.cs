@@ -18,11 +18,6 @@ namespace TextHelper.TextEngine
         private class StringList : ArrayList, IComparer
         {
             const int MAX_TREE = 256 * 256;
-            /// <summary>
-            /// Static, so only the first StringList built gets the 65536 child buckets. The
-            /// children are built after the flag clears, so they stay empty, flat lists.
-            /// </summary>
-            static bool mZeroStart = true;
             
             /// <summary>
             /// Orders strings by length only, so each bucket sorts shorter words first. Non-strings
@@ -41,13 +36,16 @@ namespace TextHelper.TextEngine
                     return Comparer.Default.Compare(x, y);
                 }
             }
-            public StringList()
+            /// <summary>
+            /// Only a top list (mZeroStart) gets the 65536 child buckets; the children stay empty,
+            /// flat lists.
+            /// </summary>
+            public StringList(bool mZeroStart)
             {
                 if (mZeroStart)
                 {
-                    mZeroStart = false;
                     for (int item=0;item<MAX_TREE;item++)
-                        base.Add(new StringList());
+                        base.Add(new StringList(false));
                 }
             }
             public void Sort()
@@ -61,16 +59,17 @@ namespace TextHelper.TextEngine
             }
 
             /// <summary>
-            /// Routes the word into the bucket for its first char. An empty string throws here.
+            /// Routes the word into the bucket for its first char, through the bucket's own
+            /// ArrayList operations. An empty string throws here.
             /// </summary>
             public int Add(Object value)
             {
-                int ret = ((StringList)this[((char)value.ToString()[0])]).Add(value);
+                int ret = ((ArrayList)this[((char)value.ToString()[0])]).Add(value);
                 return ret;
             }
             public new void Remove(Object value)
             {
-                ((StringList)this[((char)value.ToString()[0])]).Remove(value);
+                ((ArrayList)this[((char)value.ToString()[0])]).Remove(value);
             }
 
         } 
@@ -101,7 +100,7 @@ namespace TextHelper.TextEngine
         /// </summary>
         public AutoText()
         {
-            mWords = new StringList();    
+            mWords = new StringList(true);    
             mSimilar = mSimilars = mSimilarTree = -1;
         
         }
