@@ -166,7 +166,7 @@ namespace LorvaVan
                 wi = 0.0;
                 for (m = 1; m < mmax; m += 2)
                 {
-                    for (i = m; i < n - mmax - 1; i += istep)
+                    for (i = m; i <= n - mmax - 1; i += istep)
                     {
                         j = i + mmax;
                         tempr = wr * data[j] - wi * data[j + 1];
