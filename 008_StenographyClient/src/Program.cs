@@ -8,7 +8,7 @@ namespace StenographyClient
         [STAThread]
         static void Main()
         {
-            Application.Run(new EditConfigDialog());
+            new EditConfigDialog().ShowDialog();
         }
     }
 }
