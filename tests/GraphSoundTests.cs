@@ -30,6 +30,15 @@ namespace Tests
             graph.Sound = new MySound(Wav.Make(samples, 1, 8000));
             graph.Refresh();
 
+            // Green off the middle axis line is the waveform.
+            Bitmap shot = new Bitmap(1000, 96);
+            graph.DrawToBitmap(shot, new Rectangle(0, 0, 1000, 96));
+            int green = 0;
+            for (int x = 1; x < 1000; x++)
+                for (int y = 0; y < 96; y++)
+                    if (y != 48 && shot.GetPixel(x, y).G > 100 && shot.GetPixel(x, y).B < 100) green++;
+            Assert.True(green > 2000, green + " waveform pixels");
+
             PointF[] points = (PointF[])Field(graph, "Points");
             Assert.Equal(3333, points.Length);
             Assert.Equal(new PointF(3000, samples[3000]), points[1000]);

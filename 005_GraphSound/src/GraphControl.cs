@@ -285,8 +285,10 @@ namespace GraphSound
             myMatrix.Scale(scale_x, scale_y);
             e.Graphics.Transform = myMatrix;
 
+            // A pen of its own for the scaled drawing: libgdiplus keeps a pen's line width from
+            // its first use, here the unscaled axes, and the points would not show.
             if (Points.Length > 0)
-                e.Graphics.DrawLines(pen, Points);
+                e.Graphics.DrawLines(new Pen(System.Drawing.Color.LawnGreen, 1), Points);
 
             Pen markPen = new Pen(System.Drawing.Color.Red, 1);
             if (localMarks.Count > 0)
