@@ -15,8 +15,7 @@ namespace Tests
 
         static void Click(GraphControl graph, MouseButtons button, int x)
         {
-            typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(graph, new object[] { new MouseEventArgs(button, 1, x, 40, 0) });
+            Ui.Raise(graph, "OnMouseClick", new MouseEventArgs(button, 1, x, 40, 0));
         }
 
         [Fact]

@@ -33,11 +33,6 @@ namespace Tests
             File.WriteAllText(Path.Combine(Resources, "Hotstrings.txt"), savedHotstrings);
         }
 
-        static void Raise(Control control, string method, EventArgs e)
-        {
-            typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { e });
-        }
-
         // Types at the end of the text as a user does: a key up follows each char.
         void Type(string text)
         {
@@ -45,7 +40,7 @@ namespace Tests
             {
                 editor.Select(editor.TextLength, 0);
                 editor.SelectedText = c.ToString();
-                Raise(editor, "OnKeyUp", new KeyEventArgs(c == ' ' ? Keys.Space : Keys.A + char.ToUpper(c) - 'A'));
+                Ui.Raise(editor, "OnKeyUp", new KeyEventArgs(c == ' ' ? Keys.Space : Keys.A + char.ToUpper(c) - 'A'));
             }
         }
 
@@ -72,9 +67,9 @@ namespace Tests
             editor.Text = "a tesst here";
             var menu = (ContextMenuStrip)typeof(RalveTro.RalveTro).GetField("textBoxMenuStrip", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);
             var at = editor.GetPositionFromCharIndex(4);
-            Raise(editor, "OnMouseUp", new MouseEventArgs(MouseButtons.Right, 1, at.X + 1, at.Y + 2, 0));
+            Ui.Raise(editor, "OnMouseUp", new MouseEventArgs(MouseButtons.Right, 1, at.X + 1, at.Y + 2, 0));
             ToolStripItem test = menu.Items.Cast<ToolStripItem>().Single(i => i.Text == "test");
-            typeof(ToolStrip).GetMethod("OnItemClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, new object[] { new ToolStripItemClickedEventArgs(test) });
+            Ui.Raise(menu, "OnItemClicked", new ToolStripItemClickedEventArgs(test));
             menu.Close();
             Assert.Equal("a test here", editor.Text);
         }
@@ -101,7 +96,7 @@ namespace Tests
             Type("mar");
             Assert.True(list.Visible);
             Assert.Equal("marvelous", list.Items[0]);
-            Raise(editor, "OnKeyDown", new KeyEventArgs(Keys.Tab));
+            Ui.Raise(editor, "OnKeyDown", new KeyEventArgs(Keys.Tab));
             Assert.Equal("Marvelous day marvelous", editor.Text);
         }
 

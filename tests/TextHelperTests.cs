@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using TextHelper;
 using TextHelper.TextEngine;
@@ -80,11 +79,6 @@ namespace Tests
             Assert.Equal(new[] { "asap|as soon as possible", "brb|be right back", "ty|thank you" }, File.ReadAllLines(file));
         }
 
-        static void Key(Control control, Keys key)
-        {
-            typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { new KeyEventArgs(key) });
-        }
-
         static void Type(TextBoxBase box, string text)
         {
             foreach (char c in text)
@@ -117,11 +111,11 @@ namespace Tests
             Assert.Equal(new object[] { "wonder", "wondered", "wonderful" }, list.Items.Cast<object>());
             Assert.Equal("won", helper.getWritten);
 
-            Key(box, Keys.Escape);
+            Ui.Raise(box, "OnKeyDown", new KeyEventArgs(Keys.Escape));
             Assert.False(list.Visible);
 
             list.SelectedIndex = 2;
-            Key(box, Keys.Tab);
+            Ui.Raise(box, "OnKeyDown", new KeyEventArgs(Keys.Tab));
             Assert.Equal("it was wonderful", box.Text);
 
             box.Text += " and then it rained";
