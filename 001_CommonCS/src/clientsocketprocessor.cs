@@ -28,6 +28,7 @@ namespace CommonCS
             Client.StartClient();
 
             Client.Send(Client.client, "CLIENT_CONNECT " + ClientConfig.ClientName + " <EOF>");
+            Client.sendDone.WaitOne(10000,false);	// waits up to 10 seconds for the message to go
 
         }
 
@@ -65,6 +66,7 @@ namespace CommonCS
                     Client.StartClient();           // open another connection to the server
 
                     this.Send("CLIENT_DISCONNECT " + ClientConfig.ClientName+" <EOF>");
+                    Client.sendDone.WaitOne(10000,false);	// waits up to 10 seconds for the message to go
 
                     Client.client.Shutdown(System.Net.Sockets.SocketShutdown.Both);
                     Client.client.Disconnect(false);

@@ -28,8 +28,8 @@ namespace CommonCS
         private int port = ClientConfig.ServerPort;
 
         /// <summary>
-        /// connectDone is reset before each connect; sendDone and receiveDone are never reset, so
-        /// once set, later waits on them return at once.
+        /// connectDone is reset before each connect and sendDone before each send; receiveDone is
+        /// never reset, so once set, later waits on it return at once.
         /// </summary>
         public ManualResetEvent connectDone = new ManualResetEvent(false);
         public ManualResetEvent sendDone = new ManualResetEvent(false);
@@ -177,6 +177,7 @@ namespace CommonCS
             // Convert the string data to byte data using ASCII encoding.
             byte[] byteData = System.Text.Encoding.ASCII.GetBytes(data);
                         
+            sendDone.Reset();
             client.BeginSend(byteData,0,byteData.Length,0,new AsyncCallback(SendCallback), client);
         }
 
