@@ -64,14 +64,17 @@ namespace Tests
         [Fact]
         public void RightClickOffersSuggestionsAndAClickPutsOneIn()
         {
-            editor.Text = "a tesst here";
+            Type("a sentense here");
             var menu = (ContextMenuStrip)typeof(RalveTro.RalveTro).GetField("textBoxMenuStrip", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);
             var at = editor.GetPositionFromCharIndex(4);
             Ui.Raise(editor, "OnMouseUp", new MouseEventArgs(MouseButtons.Right, 1, at.X + 1, at.Y + 2, 0));
-            ToolStripItem test = menu.Items.Cast<ToolStripItem>().Single(i => i.Text == "test");
-            Ui.Raise(menu, "OnItemClicked", new ToolStripItemClickedEventArgs(test));
+            ToolStripItem suggestion = menu.Items.Cast<ToolStripItem>().Single(i => i.Text == "sentence");
+            Ui.Raise(menu, "OnItemClicked", new ToolStripItemClickedEventArgs(suggestion));
             menu.Close();
-            Assert.Equal("a test here", editor.Text);
+            Assert.Equal("a sentence here", editor.Text);
+            // The misspelling learnt on typing is dropped from the completions.
+            Type(" sen");
+            Assert.Equal(new object[] { "sentence" }, list.Items.Cast<object>());
         }
 
         [Fact]

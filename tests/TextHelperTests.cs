@@ -111,7 +111,11 @@ namespace Tests
             Assert.Equal(new object[] { "wonder", "wondered", "wonderful" }, list.Items.Cast<object>());
             Assert.Equal("won", helper.getWritten);
 
-            Ui.Raise(box, "OnKeyDown", new KeyEventArgs(Keys.Escape));
+            // The list has the focus, so Escape reaches its KeyPress, which gives the focus back.
+            Assert.True(list.Focused);
+            Ui.Raise(list, "OnKeyPress", new KeyPressEventArgs((char)Keys.Escape));
+            Application.DoEvents();
+            Assert.True(box.Focused);
             Assert.False(list.Visible);
 
             list.SelectedIndex = 2;

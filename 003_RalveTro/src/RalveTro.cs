@@ -96,11 +96,11 @@ namespace RalveTro
             this.SelectionUnderlineStyle = UnderlineStyle.None;
 
             // The old word is dropped from the auto-complete list before the suggestion replaces
-            // it.
+            // it; the text is learnt again once the suggestion is in.
             this.textHelper.removeWord(this.SelectedText);                        
-            this.textHelper.addWord();
 
             this.SelectedText = e.ClickedItem.Text;
+            this.textHelper.addWord();
         }
         void RalveTro_MouseUp(object sender, MouseEventArgs e)
         {
@@ -187,8 +187,8 @@ namespace RalveTro
         {
             base.Select(e.TextIndex, e.Word.Length);
             this.textHelper.removeWord(this.SelectedText);
-            this.textHelper.addWord();
             SelectedText = e.ReplacementWord;
+            this.textHelper.addWord();
             CursorToEnd();
         }
 

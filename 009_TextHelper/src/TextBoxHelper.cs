@@ -259,7 +259,7 @@ namespace TextHelper
 
 
             }
-            else
+            else if (mKey != '\0')
             {
                 mTextBox.Select(mTextBox.SelectionStart, 0);
                 mTextBox.SelectedText = mKey.ToString();
