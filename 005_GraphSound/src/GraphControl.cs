@@ -400,7 +400,9 @@ namespace GraphSound
                         Tip.AutoPopDelay = 0;
                         Tip.ReshowDelay = 0;
                         string message = String.Format("Mark {0}\nPosition: {1}", i, Marks[i]);
-                        Tip.Show(message, this);
+                        // Shown below and right of the pointer: where the pointer is, Mono's tooltip
+                        // window takes the mouse from the control and hides itself at once.
+                        Tip.Show(message, this, e.X + 12, e.Y + 20);
                         toolTipShown = true;
                     }
                     markFound = true;
