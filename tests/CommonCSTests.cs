@@ -80,6 +80,12 @@ namespace Tests
             Assert.Equal(4.0, Calculations.Deviation(new[] { 2, 4, 4, 4, 5, 5, 7, 9 }));
             // Every other value: 2, 4, 5, 7.
             Assert.Equal(3.25, Calculations.ApproxDeviation(new[] { 2, 4, 4, 4, 5, 5, 7, 9 }));
+
+            // Sums and squares past the range of int.
+            Assert.Equal(2e9, Calculations.Average(new[] { 2000000000, 2000000000 }));
+            Assert.Equal(2.5e9, Calculations.AverageSquared(new[] { 50000 }));
+            Assert.Equal(1e8, Calculations.Deviation(new[] { 40000, 60000 }));
+            Assert.Equal(1e8, Calculations.ApproxDeviation(new[] { 40000, 0, 60000 }));
         }
 
         class RecordingForm : ClientForm
@@ -102,6 +108,7 @@ namespace Tests
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             BlockingCollection<string> received = new BlockingCollection<string>();
+            int accepted = 0;
             Thread server = new Thread(() =>
             {
                 try
@@ -109,6 +116,7 @@ namespace Tests
                     while (true)
                     {
                         Socket s = listener.AcceptSocket();
+                        Interlocked.Increment(ref accepted);
                         new Thread(() =>
                         {
                             byte[] buf = new byte[256];
@@ -150,8 +158,27 @@ namespace Tests
                 string last;
                 do last = received.Take(new CancellationTokenSource(10000).Token); while (!last.StartsWith("CLIENT_DISCONNECT"));
                 Assert.Equal("CLIENT_DISCONNECT tester <EOF>", last);
+                // Connect, the send while receiving and Close each made one connection.
+                Assert.Equal(3, accepted);
+                Assert.Null(processor.ReceivingThread);
+
+                AsynchronousClient other = new AsynchronousClient(form);
+                other.StartClient();
+                other.EndClient();
+                Assert.False(other.client.Connected);
             }
             finally { listener.Stop(); }
+        }
+
+        [Fact]
+        public void SocketClientThrowsWhenTheServerDoesNotAnswer()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            ClientConfig.ServerAddress = "127.0.0.1";
+            ClientConfig.ServerPort = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Assert.Throws<SocketException>(() => new AsynchronousClient(new ClientForm()).StartClient());
         }
     }
 }

@@ -37,6 +37,33 @@ namespace Tests
         }
 
         [Fact]
+        public void PitchMeasuresEachFrameOnItsOwnSamples()
+        {
+            int[] data = new int[8192].Concat(Tone(220, 8192)).ToArray();
+            Pitch pitch = new Pitch(data, data.Length, 44100, 60, 600);
+            Assert.Equal(1, pitch.process());
+            Assert.Equal(0, pitch.FrequencyF0[0]);
+            Assert.Equal(220, pitch.FrequencyF0[pitch.nFrames - 1], 0);
+
+            // The last frame's autocorrelation, worked out directly from its samples.
+            long start = pitch.dtsamp * (pitch.nFrames - 1);
+            double mean = data.Skip((int)start).Take((int)(2 * pitch.nsamp_period)).Average();
+            double[] x = Enumerable.Range(0, (int)pitch.nsamp_window).Select(j => (data[start + j] - mean) * pitch.HannWindow[j]).ToArray();
+            Func<int, double> r = k => Enumerable.Range(0, x.Length - k).Sum(j => x[j] * x[j + k]);
+            for (int k = 0; k <= pitch.brent_ixmax; k += 50)
+                Assert.Equal(r(k) / (r(0) * pitch.Window[k]), pitch.Autocorrelation[k], 9);
+        }
+
+        [Fact]
+        public void MfccOfAGivenSpectrumAndOfSilence()
+        {
+            MFCC fromSignal = new MFCC(Tone(220, 4096));
+            Assert.Equal(fromSignal.CepstralVector(), new MFCC(44100, fromSignal.Spectrum, 20).CepstralVector());
+            Assert.Equal(20, new MFCC(44100, fromSignal.Spectrum, 24).CepstralVector().Length);
+            Assert.Equal(0, RecognitionEngine.FeatureVectorMFCCPitch(new int[4096])[20]);
+        }
+
+        [Fact]
         public void PitchGivesNothingForSilenceOrASoundShorterThanItsWindow()
         {
             Assert.Equal(0, new Pitch(new int[8192], 8192, 44100, 60, 600).process());

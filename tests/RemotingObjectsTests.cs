@@ -49,6 +49,7 @@ namespace Tests
                 Assert.Equal(3, changes);
                 second.Status = SoundSegment.StatusEnum.Finished;
                 Assert.Equal(SoundSegment.StatusEnum.Finished, record.Segments[1].Status);
+                Assert.Equal(4, changes);
 
                 MySound sound = second.GetMySound();
                 Assert.Equal(8000, sound.SamplingRate);

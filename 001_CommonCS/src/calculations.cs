@@ -6,9 +6,8 @@ namespace CommonCS
         /// Calculates the average value for a given list of Ints
         public static double Average(int[] list)
 		{
-            // The sum is an int and can overflow on large inputs before the division, for example
-            // two values of 2,000,000,000.
-            int sum = 0;
+            // The sum is a long, so large inputs such as two values of 2,000,000,000 do not overflow.
+            long sum = 0;
             for (int i = 0; i < list.Length; i++)
 			{
 				sum = sum + list[i];
@@ -33,8 +32,8 @@ namespace CommonCS
 			double sum=0;
 			for (int i=0; i<list.Length; i++)
 			{
-				// The product is computed in int before widening, so values above 46340 overflow.
-				sum=sum+(list[i]*list[i]);
+				// The product is computed in double, so values above 46340 do not overflow.
+				sum=sum+((double)list[i]*list[i]);
 			}
 			return (sum/list.Length);
 		}
@@ -49,7 +48,7 @@ namespace CommonCS
 			for (int i=0; i<list.Length; i++)
 			{
 				sum=sum+list[i];
-				sumpower2=sumpower2+(list[i]*list[i]);
+				sumpower2=sumpower2+((double)list[i]*list[i]);
 			}
 			avg=sum/list.Length;
 			avgpower2=sumpower2/list.Length;
@@ -67,7 +66,7 @@ namespace CommonCS
             for (int i = 0; i < list.Length; i += 2)
             {
                 sum = sum + list[i];
-                sumpower2 = sumpower2 + (list[i] * list[i]);
+                sumpower2 = sumpower2 + ((double)list[i] * list[i]);
                 count++;
             }
             avg = sum / count;

@@ -23,8 +23,7 @@ namespace CommonCS
         //connects a specific client to the server
         public void Connect()
         {
-            // Connect waits in StartClient up to ten seconds, then sends even if the socket never
-            // connected.
+            // StartClient waits up to ten seconds and throws when the socket did not connect.
             Client.StartClient();
 
             Client.Send(Client.client, "CLIENT_CONNECT " + ClientConfig.ClientName + " <EOF>");
@@ -54,6 +53,7 @@ namespace CommonCS
             {
                 // Aborting the thread does not cancel the pending asynchronous read on the socket.
                 ReceivingThread.Abort();
+                ReceivingThread = null;     // so the Send below does not reconnect and receive again
             }
 
             if (Client.client != null)

@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace CommonCS
 {
@@ -23,6 +24,7 @@ namespace CommonCS
 			file.Close();
 		}
 	
+		[MethodImpl(MethodImplOptions.Synchronized)]	// one line at a time from any thread
 		public static void Trace(int level, string TraceLine) 
 		{
 

@@ -56,13 +56,15 @@ namespace CommonCS
                 client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                 connectDone.Reset();
                 client.BeginConnect( remoteEP,new AsyncCallback(ConnectCallback), client);
-	            // The wait is not checked, so after ten seconds the method returns whether or not
-	            // the connection succeeded, and callers then use the socket anyway.
 	            connectDone.WaitOne(10000,false);	// waits up to 10 seconds for the connection
+	            // A connection that failed or did not come in time is thrown to the caller.
+	            if (!client.Connected)
+	                throw new SocketException((int)SocketError.NotConnected);
             }
             catch (Exception e) 
             {
                 Console.WriteLine( e.ToString());
+                throw;
             }
 
         }
@@ -80,8 +82,6 @@ namespace CommonCS
                 old_client.EndConnect(ar);
                 Console.WriteLine("Socket connected to {0}",
                     old_client.RemoteEndPoint.ToString());
-                // A failed connect throws from EndConnect before this point, so connectDone is
-                // then never set and StartClient waits the full timeout.
                 parentForm.UpdateUI("Socket connected to "+old_client.RemoteEndPoint.ToString()+"\r\n");
                 // Signal that the connection has been made.
                 connectDone.Set();
@@ -89,6 +89,7 @@ namespace CommonCS
             catch (Exception e) 
             {
                 Console.WriteLine(e.ToString());
+                connectDone.Set();      // a failed connect ends StartClient's wait at once
             }
         }
 
@@ -109,7 +110,7 @@ namespace CommonCS
         }
 
         /// <summary>
-        /// Each completed read re-arms the next read before handling the text, so reading continues
+        /// Each completed read handles its text, then starts the next read, so reading continues
         /// until the server sends zero bytes.
         /// </summary>
         public void ReceiveCallback( IAsyncResult ar ) 
@@ -130,9 +131,6 @@ namespace CommonCS
                     // There might be more data, so store the data received so far.
                     state.sb.Append(Encoding.ASCII.GetString(state.buffer,0,bytesRead));
 
-                    // Get the rest of the data.
-                    client.BeginReceive(state.buffer,0,StateObject.BufferSize,0,new AsyncCallback(ReceiveCallback), state);
-		
                     // Pass the accumulated data on once an end of line marker has arrived.
                     string recvdata=state.sb.ToString();
                     // The whole buffer up to now is forwarded once the marker appears anywhere in
@@ -141,11 +139,12 @@ namespace CommonCS
                     {		
                         parentForm.UpdateUI(recvdata+"\r\n");
                 
-                        // The buffer is shared with the read already started above, so clearing it
-                        // here can race with that read's append.
                         state.sb.Remove(0,state.sb.Length); 
                                    
                     }
+
+                    // Get the rest of the data, once this read's text is handled.
+                    client.BeginReceive(state.buffer,0,StateObject.BufferSize,0,new AsyncCallback(ReceiveCallback), state);
 
                 } 
                 else
@@ -200,12 +199,12 @@ namespace CommonCS
         }
 
 	    /// <summary>
-	    /// Disconnect runs before Shutdown, so Shutdown may act on an already-disconnected socket.
+	    /// Shuts the connection down, disconnects and closes the socket.
 	    /// </summary>
 	    public void EndClient()
 	    {
-            client.Disconnect(false);
 	        client.Shutdown(SocketShutdown.Both);
+            client.Disconnect(false);
       		client.Close();
 	    }
     }

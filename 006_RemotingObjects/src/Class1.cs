@@ -30,10 +30,10 @@ namespace RemotingObjects
 			}
 			set
 			{
-				// The local segment is updated first, then the owning record is told, so both hold
-				// the same status.
-				segment.Status =value ;
+				// The owning record is told first, while the status still differs, so it reports the
+				// change; the local segment, the same object in a local host, then holds it too.
 				Record.SetSegmentStatus(SegmentNumber , value) ;
+				segment.Status =value ;
 				}
 			}
 

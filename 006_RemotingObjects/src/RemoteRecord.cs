@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 using SoundUtils;
 
 namespace RemotingObjects
@@ -47,6 +48,7 @@ namespace RemotingObjects
             Record = rec;
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]    // one client at a time takes a segment
         public RemoteSegment GetNextSegment()
         {
             int i = 0;

@@ -92,6 +92,9 @@ namespace LorvaVan
             SamplingRate = SR;
             FFT_Length = fft.Length;
             CepstrumOrder = M;
+            Spectrum = fft;
+            CalculateF();
+            CalculateH();
         }
 
         public MFCC(int[] signal)
@@ -151,15 +154,15 @@ namespace LorvaVan
                 double F0;
                 double sum=0;
                 int count=0;
-                for(int i=0; i<pitch.FrequencyF0.Length;i++){
+                for(int i=0; pitch.FrequencyF0 != null && i<pitch.FrequencyF0.Length;i++){
                     if((pitch.FrequencyF0[i]>= minimumPitch) && (pitch.FrequencyF0[i]<=maximumPitch)){
                         sum+=pitch.FrequencyF0[i];
                         count++;
                     }
                 }
-                // When no frame falls in 60–600 Hz, count is 0 and F0 becomes NaN. When process
-                // returns 0 before frames are built, FrequencyF0 is null.
-                F0=sum/count;
+                // When no frame falls in 60–600 Hz, or process returns 0 before frames are built
+                // (FrequencyF0 is null), F0 is 0, as for an unvoiced frame.
+                F0=count>0 ? sum/count : 0;
                 vectorwith[vector.Length]=F0;
             return vectorwith;
         }
@@ -181,8 +184,8 @@ namespace LorvaVan
         private void CalculateF()
         {
             // freq and FilterBank are static, shared by all instances, and built again whenever an
-            // instance has another FFT length than the one they were built for.
-            if (FilterBank != null && FilterBank.GetLength(1) == FFT_Length) return;
+            // instance has another cepstrum order or FFT length than the one they were built for.
+            if (FilterBank != null && FilterBank.GetLength(0) == CepstrumOrder && FilterBank.GetLength(1) == FFT_Length) return;
 
             freq = new double[CepstrumOrder + 2];
 
@@ -198,7 +201,7 @@ namespace LorvaVan
 
         private void CalculateH()
         {
-            if (FilterBank != null && FilterBank.GetLength(1) == FFT_Length) return;
+            if (FilterBank != null && FilterBank.GetLength(0) == CepstrumOrder && FilterBank.GetLength(1) == FFT_Length) return;
 
 
             FilterBank = new double[CepstrumOrder, FFT_Length];

@@ -172,11 +172,12 @@ namespace LorvaVan
                 if (start < 1) start = 0;
                 end = halfnsamp_window + halfnsamp_period;
                 if (end > nsamp_window) end = nsamp_window - 1;
+                // start and end lie in the window, which begins at startSample in the data.
                 for (long i = start; i <= end; i++)
                 {
-                    if (Math.Abs(Data[i]) > localPeak)
+                    if (Math.Abs(Data[startSample + i]) > localPeak)
                     {
-                        localPeak = Math.Abs(Data[i]);
+                        localPeak = Math.Abs(Data[startSample + i]);
                     }
                 }
 
@@ -193,6 +194,7 @@ namespace LorvaVan
                 for (long i = 0; i < FWindow.Length; i++)
                     FWindow[i] = FWindow[i] * FWindow[i] +
                             imag[i] * imag[i];
+                Array.Clear(imag, 0, imag.Length);  /* The power spectrum is real. */
                 Fft.slowFFTsub(FWindow, imag, -1); /* Backward transform. */
                 for (long i = 0; i <= brent_ixmax; i++)
                 {
