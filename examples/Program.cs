@@ -142,7 +142,6 @@ class Examples
         form.Controls.Add(editor);
         form.Controls.Add(menu);
         editor.autoTextListBox = list;
-        form.FormClosing += (s, e) => editor.SaveSettings();
         Application.Run(form);
     }
 

@@ -56,6 +56,16 @@ namespace Tests
             Click(graph, MouseButtons.Right, 502);
             ((ToolStripMenuItem)Field(graph, "toolStripMenuItem1")).PerformClick();
             Assert.Equal(new[] { "set 5000", "set 2000,5000", "removed 2000" }, events);
+
+            // A new sound, and then none, are painted at once.
+            int painted = -1;
+            graph.Paint += (s, e) => painted = ((PointF[])Field(graph, "Points")).Length;
+            graph.Sound = new MySound(Wav.Make(samples.Take(5000).ToArray(), 1, 8000));
+            graph.Update();
+            Assert.Equal(((PointF[])Field(graph, "Points")).Length, painted);
+            graph.SetEmpty();
+            graph.Update();
+            Assert.Equal(0, painted);
             form.Close();
         }
     }

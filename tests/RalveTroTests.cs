@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -120,6 +121,15 @@ namespace Tests
             dialog.Click("deleteHotstringButton");
             Assert.False(hotstrings.ContainsKey("brb"));
             Assert.Equal(new object[] { "ty|thank you" }, dialog.List.Items.Cast<object>());
+
+            // A key may hold the '|' that the rows put between key and value.
+            dialog.Set("keyTextBox", "a|b");
+            dialog.Set("valueTextBox", "c");
+            dialog.Click("button1");
+            dialog.List.SelectedIndex = 0;
+            Assert.Equal(new[] { "a|b", "c" }, new[] { dialog.Form.Controls["keyTextBox"].Text, dialog.Form.Controls["valueTextBox"].Text });
+            dialog.Click("deleteHotstringButton");
+            Assert.Equal(new[] { "ty" }, hotstrings.Keys);
         }
 
         class EditHotstringsDialogDriver
@@ -137,6 +147,18 @@ namespace Tests
             Type("Splendid ");
             editor.SaveSettings();
             Assert.Contains("splendid", File.ReadAllLines(Path.Combine(Resources, "TextHelper.txt")));
+            Assert.Contains("brb|be right back", File.ReadAllLines(Path.Combine(Resources, "Hotstrings.txt")));
+
+            // Closing the form disposes the control, which saves them too.
+            Type("Wonderful ");
+            form.Close();
+            Assert.Contains("wonderful", File.ReadAllLines(Path.Combine(Resources, "TextHelper.txt")));
+
+            // So does one made for a designer's container.
+            Container container = new Container();
+            new RalveTro.RalveTro(container);
+            File.WriteAllText(Path.Combine(Resources, "Hotstrings.txt"), "");
+            container.Dispose();
             Assert.Contains("brb|be right back", File.ReadAllLines(Path.Combine(Resources, "Hotstrings.txt")));
         }
 

@@ -44,7 +44,7 @@ namespace Tests
             AutoText words = new AutoText();
             words.addAndClean("tree (house) ");
             words.addWord("Trees");
-            Assert.Equal(new[] { "Trees", "house" }, ExportedLines(words));
+            Assert.Equal(new[] { "house", "trees" }, ExportedLines(words));
             // A match must be at least two letters longer than the text typed.
             Assert.Equal("", words.autoFill("hous"));
             Assert.Equal("house", words.autoFill("hou"));
@@ -89,7 +89,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TextBoxHelperListsCompletionsInsertsOnTabAndHidesOnEscape()
+        public void TextBoxHelperListsCompletionsInsertsOnEnterAndHidesOnEscape()
         {
             Form form = new Form();
             TextBox box = new TextBox { Multiline = true, Width = 300 };
@@ -118,8 +118,14 @@ namespace Tests
             Assert.True(box.Focused);
             Assert.False(list.Visible);
 
-            list.SelectedIndex = 2;
+            // Tab in the text box inserts nothing from the hidden list.
             Ui.Raise(box, "OnKeyDown", new KeyEventArgs(Keys.Tab));
+            Assert.Equal("it was won", box.Text);
+
+            Type(box, "d");
+            Assert.True(list.Focused);
+            list.SelectedIndex = 2;
+            Ui.Raise(list, "OnKeyPress", new KeyPressEventArgs('\r'));
             Assert.Equal("it was wonderful", box.Text);
 
             box.Text += " and then it rained";

@@ -95,10 +95,9 @@ namespace RalveTro
 			// -1 means nothing is selected, so there is nothing to delete.
 			if (this.hotstringsListbox.SelectedIndex > -1)
 			{
-				string comboString = (string)this.hotstringsListbox.SelectedItem;
-				string[] split = comboString.Split('|');
-				// Rows are built as "key|value", so the key is the text before the first '|'.
-				string k = split[0];
+				// Rows are listed in the replacer's key order, so the selected row's index gives its
+				// key, even a key that holds a '|'.
+				string k = new List<string>(lHotstrings.Keys)[this.hotstringsListbox.SelectedIndex];
 				lHotstrings.Remove(k);
 
 				//update hotsring listbox with new values
@@ -119,9 +118,8 @@ namespace RalveTro
 			// that case.
 			if (!string.IsNullOrEmpty((string)hotstringsListbox.SelectedItem))
 			{
-				string comboString = (string)hotstringsListbox.SelectedItem;
-				string[] split = comboString.Split('|');
-				k = split[0];
+				// The selected row's index gives its key, as in deleteHotstringButton_Click.
+				k = new List<string>(lHotstrings.Keys)[hotstringsListbox.SelectedIndex];
 			}
 			if (!string.IsNullOrEmpty(k))
 			{

@@ -205,13 +205,12 @@ namespace RalveTro
             this.Select(selectionStart, selectionLength);
         }
 
-        public RalveTro(System.ComponentModel.IContainer container) : base()
+        public RalveTro(System.ComponentModel.IContainer container) : this()
         {
             ///
             /// Required for Windows.Forms Class Composition Designer support
             ///
             container.Add(this);
-            InitializeComponent();
         }
 
 
@@ -276,7 +275,7 @@ namespace RalveTro
         }
 
         
-        protected void Undo()
+        public new void Undo()
         {
             
             // Underline formatting changes are recorded as undo actions of the "Unknown" type.
@@ -303,12 +302,11 @@ namespace RalveTro
         }
 
         /// <summary>
-        /// Saves the word list and hotstrings back to the Resources files before the control is
-        /// released.
+        /// Releases the control; Dispose(bool) saves the word list and hotstrings back to the
+        /// Resources files first, also when a parent form disposes its controls.
         /// </summary>
         public void Dispose()
         {
-            SaveSettings();            
             base.Dispose();
         }
 
@@ -319,6 +317,7 @@ namespace RalveTro
             // Takes the dialog's replacer after it closes, so edits made in the dialog become
             // active here.
             this.Hotstrings = HotstringsDialog.Hotstrings;
+            this.HotstringsDialog.Dispose();
         }
 
 
@@ -448,6 +447,8 @@ namespace RalveTro
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+                SaveSettings();
             if (disposing && components != null)
             {
                 components.Dispose();
@@ -458,6 +459,7 @@ namespace RalveTro
         private void InitializeComponent()
         {
             components = new System.ComponentModel.Container();
+            components.Add(textBoxMenuStrip);
         }
 
     }

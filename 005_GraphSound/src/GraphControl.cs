@@ -136,11 +136,9 @@ namespace GraphSound
         /// Создаётся новый контрол и сразу устанавливается на график звук из параметров.
         /// </summary>
         /// <param name="pSound">Звук</param>
-        public GraphControl(MySound pSound)
+        public GraphControl(MySound pSound) : this()
         {
             SetNewSound(pSound);
-            // This call is required by the Windows.Forms Designer.
-            InitializeComponent();
         }
         /// <summary>
         /// Получает или устанавливает отображаемый звук.
@@ -154,6 +152,7 @@ namespace GraphSound
                 if (value != null)
                 {
                     SetNewSound(value);
+                    Invalidate();
                 }
             }
         }
@@ -215,8 +214,8 @@ namespace GraphSound
             lSound = null;
             curStart = 0;
             curEnd = 0;
-            PositionCursor = 0;
             Points = new PointF[0];
+            PositionCursor = 0;     // repaints, now without the points
         }
 
         private float scale_x = 1;
@@ -288,7 +287,8 @@ namespace GraphSound
             // A pen of its own for the scaled drawing: libgdiplus keeps a pen's line width from
             // its first use, here the unscaled axes, and the points would not show.
             if (Points.Length > 0)
-                e.Graphics.DrawLines(new Pen(System.Drawing.Color.LawnGreen, 1), Points);
+                using (Pen pointsPen = new Pen(System.Drawing.Color.LawnGreen, 1))
+                    e.Graphics.DrawLines(pointsPen, Points);
 
             Pen markPen = new Pen(System.Drawing.Color.Red, 1);
             if (localMarks.Count > 0)
@@ -299,6 +299,7 @@ namespace GraphSound
 
             Pen cursorPen = new Pen(System.Drawing.Color.White, 1);
             e.Graphics.DrawLine(cursorPen, PositionCursor, - ymax, PositionCursor, ymax);
+            pen.Dispose(); markPen.Dispose(); cursorPen.Dispose(); myMatrix.Dispose();
 
         }
 

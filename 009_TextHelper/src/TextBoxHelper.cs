@@ -275,8 +275,9 @@ namespace TextHelper
 
             if (e.KeyCode == Keys.Escape) hideSimilarsList();
 
+            // Only a completion that the shown list offers is inserted.
             if (e.KeyCode == Keys.Tab)
-                if (mFloater.Items.Count > 0)
+                if (mFloater.Visible && mFloater.Items.Count > 0)
                 {
                     insertWord();
                 }

@@ -252,6 +252,8 @@ namespace TextHelper.TextEngine
         {
             if (word_to_add.Length >= SMALLEST_WORD)
             {
+                // Stored with the first letter lowercased, in the bucket that lookups search.
+                word_to_add = word_to_add[0].ToString().ToLower() + word_to_add.Remove(0, 1);
                 if (!checkIfExist(word_to_add))
                     mWords.Add(word_to_add);
             }
