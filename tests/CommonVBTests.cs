@@ -64,6 +64,12 @@ namespace Tests
             System.Drawing.PointF[] points = new MySound(Wav.Make(Ramp(100, 7), 1, 8000)).SoundArrayToPointF();
             Assert.Equal(100, points.Length);
             Assert.Equal(new System.Drawing.PointF(99, 693), points[99]);
+
+            // 16-bit stereo: a point a frame, from the first channel.
+            short[] stereo = Enumerable.Range(0, 200).Select(i => (short)(i % 2 == 0 ? i : -i)).ToArray();
+            points = new MySound(Wav.Make(stereo, 2, 8000)).SoundArrayToPointF();
+            Assert.Equal(100, points.Length);
+            Assert.Equal(new System.Drawing.PointF(99, 198), points[99]);
         }
 
         [Fact]
@@ -77,6 +83,15 @@ namespace Tests
             LargeMySound two = new LargeMySound(Wav.Write(stereo, 2, 8000));
             Assert.Equal(1000, two.Length);
             Assert.Equal(Enumerable.Range(995, 5).Concat(new[] { 0, 0 }), two.GetSegments(995, 1001));
+
+            // A file that another reader holds open, letting only readers in, is read too.
+            string held = Wav.Write(Ramp(1000, 3), 1, 8000);
+            using (new FileStream(held, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                LargeMySound large = new LargeMySound(held);
+                Assert.Equal(1000, large.Length);
+                Assert.Equal(new[] { 30, 33 }, large.GetSegments(10, 11));
+            }
         }
     }
 }

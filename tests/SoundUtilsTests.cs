@@ -89,15 +89,17 @@ namespace Tests
             project.SaveToFile(Path.Combine(dir, "talk.xml"));
             Assert.True(File.Exists(Path.Combine(dir, Path.GetFileName(wav))));
 
-            string cwd = Environment.CurrentDirectory;
-            Environment.CurrentDirectory = dir;
-            StenographyProject loaded;
-            try { loaded = new StenographyProject(Path.Combine(dir, "talk.xml")); }
-            finally { Environment.CurrentDirectory = cwd; }
+            // The wave is found beside the project, whatever the working folder.
+            StenographyProject loaded = new StenographyProject(Path.Combine(dir, "talk.xml"));
             Assert.False(loaded.Problem);
             Func<SoundSegment, string> describe = s => string.Join("|", s.Start, s.End, s.Rtf, s.PlainText, s.Status, s.Volume);
             Assert.Equal(record.Segments.Select(describe), loaded.Record.Segments.Select(describe));
             Assert.Equal(44000, loaded.Record.Sound.Length);
+
+            // Saved again with the copy flag into the wave's own folder, the wave stays.
+            byte[] wave = File.ReadAllBytes(wav);
+            new StenographyProject(record, wav) { needToCopySound = true }.SaveToFile(Path.ChangeExtension(wav, ".xml"));
+            Assert.Equal(wave, File.ReadAllBytes(wav));
         }
 
         [Fact]
@@ -142,6 +144,7 @@ namespace Tests
             segment.Volume = 3;
             Assert.Equal(150, segment.Sound.Samples[10]);
             Assert.Equal(150, new MySound(segment.Sound.SoundArray).Samples[10]);
+            Assert.Equal(44 + 200, segment.Sound.SoundArray.Length);
             segment.ResetVolume();
             Assert.Equal(50, segment.Sound.Samples[10]);
             segment.IncreaseVolume();
@@ -157,6 +160,7 @@ namespace Tests
         public void SoundPlayerPlaysPausesStopsWithTheVolumeAndFrequencyGiven()
         {
             Form form = new Form();
+            Assert.False(new SoundPlayer(form).IsPlaying);
             MySound sound = new MySound(Wav.Make(Wav.Tone(440, 8000, 8000, 5000), 1, 8000));
             SoundSegment segment = new SoundSegment(sound);
             foreach (SoundPlayer player in new[] { new SoundPlayer(sound, form, -500, 22050), new SoundPlayer(segment, form, -500, 22050) })

@@ -43,7 +43,7 @@ namespace CommonVB
             _Header = new byte[44 + 1];
             try
             {
-                WavStrm = new FileStream(WavFileName, FileMode.Open);
+                WavStrm = new FileStream(WavFileName, FileMode.Open, FileAccess.Read);
                 WavRdr = new BinaryReader(WavStrm);
                 ExtractWavHeader();
                 FileName = WavFileName;
@@ -54,6 +54,7 @@ namespace CommonVB
                 ProjectData.SetProjectError(ex);
                 var e = ex;
                 Console.WriteLine(e.ToString());
+                if (WavStrm != null) WavStrm.Close();
                 ProjectData.ClearProjectError();
             }
         }
@@ -178,7 +179,7 @@ namespace CommonVB
             string Tmp;
             if (WavRdr == null)
             {
-                WavStrm = new FileStream(FileName, FileMode.Open);
+                WavStrm = new FileStream(FileName, FileMode.Open, FileAccess.Read);
                 WavRdr = new BinaryReader(WavStrm);
             }
 
@@ -223,7 +224,7 @@ namespace CommonVB
             Exception ex;
             try
             {
-                WavStrm = new FileStream(FileName, FileMode.Open);
+                WavStrm = new FileStream(FileName, FileMode.Open, FileAccess.Read);
                 WavRdr = new BinaryReader(WavStrm);
                 // Each frame is block-align bytes wide, so frame 10 of 16-bit stereo starts 40
                 // bytes past _DataStart.
@@ -352,6 +353,7 @@ namespace CommonVB
                 ProjectData.SetProjectError(ex6);
                 ex = ex6;
                 Interaction.MsgBox("Sound file is not available\\n" + ex.ToString());
+                if (WavStrm != null) WavStrm.Close();
                 result = null;
                 ProjectData.ClearProjectError();
             }

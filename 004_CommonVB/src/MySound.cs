@@ -207,9 +207,10 @@ namespace CommonVB
             // size. Any other source: write its bytes into the Target array at SourceIndex.
             if ((object)Source.GetType() == (object)typeof(byte[]))
 			{
-				object[] Args0 = new object[] {Target};
+				// The block is as large as Target's type; Target itself is not passed.
+				object[] Args0 = new object[] {System.Runtime.InteropServices.Marshal.SizeOf(Target)};
 				object[] Args = Args0;
-				bool[] CopyBack = new bool[] {true};
+				bool[] CopyBack = new bool[] {false};
                 object ObjAddr = NewLateBinding.LateGet(null, typeof(System.Runtime.InteropServices.Marshal), "AllocHGlobal", Args, null, null, CopyBack); if (CopyBack[0]) Target = Args[0];
 				if (ObjAddr == null)
 				{
@@ -236,9 +237,10 @@ namespace CommonVB
 			}
 			else
 			{
-				object[] Args0 = new object[] {Source};
+				// The block is as large as Source's type; Source itself is not passed.
+				object[] Args0 = new object[] {System.Runtime.InteropServices.Marshal.SizeOf(Source)};
 				object[] Args2 = Args0;
-				bool[] CopyBack = new bool[] {true};
+				bool[] CopyBack = new bool[] {false};
                 object ObjAddr = NewLateBinding.LateGet(null, typeof(System.Runtime.InteropServices.Marshal), "AllocHGlobal", Args2, null, null, CopyBack); if (CopyBack[0]) Source = Args2[0];
 				if (ObjAddr == null)
 				{
@@ -383,8 +385,8 @@ namespace CommonVB
 		//Преобразует звуковой массив в массив точек для дальнейшей работы с ним в Графике PointF
 		public System.Drawing.PointF[] SoundArrayToPointF()
 		{
-            // The point count is the data bytes divided by both the channel count and _NByteSempl.
-            int PointsNumber = (int)System.Math.Round((this._SoundArray.Length - 44) / (double)this._NChanels / this._NByteSempl);
+            // _NByteSempl is the block size of a whole frame, so this is one point a frame.
+            int PointsNumber = (int)System.Math.Round((this._SoundArray.Length - 44) / (double)this._NByteSempl);
 			System.Drawing.PointF[] SoundPoints = new System.Drawing.PointF[PointsNumber - 1 + 1];
 
 			short Sample;
@@ -395,19 +397,19 @@ namespace CommonVB
             for (i = 0; i <= index; i++)
             {
                 SoundPoints[i].X = (float)i;
-                // Here the width test uses _NByteSempl itself, not the per-channel ratio used in
-                // the constructors.
-                if (this._NByteSempl == 2)
+                // As in the constructors, the width of one channel's sample decides, and the first
+                // channel of each frame is read.
+                if (this._NByteSempl / (double)this._NChanels == 2)
                 {
                     Sample = System.BitConverter.ToInt16(this._SoundArray, 44 + (i * 2 * this._NChanels));
                     SoundPoints[i].Y = (float)Sample;
                 }
-                else if (this._NByteSempl == 4)
+                else if (this._NByteSempl / (double)this._NChanels == 4)
                 {
                     intSample = System.BitConverter.ToInt32(this._SoundArray, 44 + (i * 4 * this._NChanels));
                     SoundPoints[i].Y = (float)intSample;
                 }
-                else if (this._NByteSempl == 1)
+                else if (this._NByteSempl / (double)this._NChanels == 1)
                 {
                     SoundPoints[i].Y = (float)this._SoundArray[44 + (i * this._NChanels)];
                 }
@@ -421,8 +423,6 @@ namespace CommonVB
 			byte[] SoundArray = null;
             object Value = 0;
 			int CutLength = 0;
-
-			System.IO.FileStream FS = new System.IO.FileStream(FileName, System.IO.FileMode.Create);
 
 			// Once anything has been appended, the file is cut to the RIFF size at offset 4 plus 8
 			// bytes. Appended pieces lie beyond that size, so they are not written.
@@ -440,6 +440,8 @@ namespace CommonVB
 				Array.Copy(this._SoundArray, 0, SoundArray, 0, CutLength);
 			}
 
+			// Created only now, so a failure above leaves no open or emptied file.
+			System.IO.FileStream FS = new System.IO.FileStream(FileName, System.IO.FileMode.Create);
 			FS.Write(SoundArray, 0,(int) SoundArray.Length);
 			FS.Close();
 		}

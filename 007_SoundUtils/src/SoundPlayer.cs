@@ -32,8 +32,8 @@ namespace SoundUtils {
 		/// Check if the sound is playing.
 		/// </summary>
 		public bool IsPlaying {
-			// Needs a buffer. The parentForm-only constructor creates none until Sound is set.
-			get {if (lBuffer.Status.Playing) return true; else return false;}
+			// False while there is no buffer: the parentForm-only constructor makes none until Sound is set.
+			get {if (lBuffer != null && lBuffer.Status.Playing) return true; else return false;}
 		}
 
 		/// <summary>

@@ -213,7 +213,7 @@ namespace SoundUtils {
                     /***********************               Last Pause                *******************/
                     int[] lastPiece = new int[Sound.Length - (pauses[pauses.Count - 1] + PausePieceSize)];
                     // Checks the stretch after the last quiet window as one extra piece.
-                    lastPiece = Sound.GetSegments(pauses[pauses.Count - 1], Sound.Length - PausePieceSize);
+                    lastPiece = Sound.GetSegments(pauses[pauses.Count - 1] + PausePieceSize, Sound.Length);
                     if (CommonCS.Calculations.Deviation(lastPiece) < Deviation)
                     {
                         pauses.Add(pauses[pauses.Count - 1] + PausePieceSize);
@@ -291,7 +291,8 @@ namespace SoundUtils {
                     SegBegins.Add(0);
                     SegEnds.Add(Sound.Length);
                 }
-                // Segments are appended and never cleared, so splitting twice duplicates them.
+                // A new split replaces the segments of an earlier one.
+                lSegments.Clear();
                 for (int i = 0; i < SegBegins.Count; i++)
                 {
                     SoundSegment seg = new SoundSegment(SegBegins[i], SegEnds[i]);

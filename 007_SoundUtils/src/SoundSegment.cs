@@ -216,7 +216,7 @@ namespace SoundUtils {
         {
 			if (Sound != null)
 			{
-				byte[] NewArray = new byte[Sound.SoundArray.Length*Sound.NByteSempl];
+				byte[] NewArray = new byte[Sound.SoundArray.Length];
 				for (int i = 0; i < Sound.Samples.Length; i++)
 				{
 					// Divides by the still-current lVolume before the setter stores the new one.
@@ -225,7 +225,9 @@ namespace SoundUtils {
 
 					byte[] x = new byte[Sound.NByteSempl];
 					x = BitConverter.GetBytes(Sound.Samples[i]);
-					System.Array.Copy(x, 0, NewArray, 44 + i*Sound.NByteSempl, x.Length);
+					// Only the sample's own bytes, and only for the samples the data holds.
+					if (44 + (i + 1) * Sound.NByteSempl <= NewArray.Length)
+						System.Array.Copy(x, 0, NewArray, 44 + i*Sound.NByteSempl, Sound.NByteSempl);
 				}
 				Sound.SoundArray = NewArray;
 			}

@@ -118,10 +118,11 @@ namespace SoundUtils
                 XMLDoc.XmlResolver = null;
 
                 XMLDoc.Load(FileName);
-                // SaveToFile stores only the file name, and GetFullPath resolves a bare name
-                // against the process's current directory, not the project file's folder. If there
-                // is no Wave element, indexing gives null and the load fails into the catch.
-                PathToWavFile = Path.GetFullPath(XMLDoc.GetElementsByTagName("Wave")[0].InnerText);
+                // SaveToFile stores only the file name, so a bare name is found in the project
+                // file's folder. If there is no Wave element, indexing gives null and the load fails
+                // into the catch.
+                string Folder = Path.GetDirectoryName(Path.GetFullPath(FileName));
+                PathToWavFile = Path.GetFullPath(Path.Combine(Folder, XMLDoc.GetElementsByTagName("Wave")[0].InnerText));
                 if (!System.IO.File.Exists(PathToWavFile))
                 {
                     lProblem = true;
@@ -130,7 +131,7 @@ namespace SoundUtils
                 {
                     // A missing video is dropped silently and, unlike the wave, does not set
                     // Problem.
-                    VideoFile = Path.GetFullPath(XMLDoc.GetElementsByTagName("Video")[0].InnerText);
+                    VideoFile = Path.GetFullPath(Path.Combine(Folder, XMLDoc.GetElementsByTagName("Video")[0].InnerText));
 
                     if (!System.IO.File.Exists(VideoFile))
                     {
@@ -273,20 +274,29 @@ namespace SoundUtils
         {
             // Builds paths with a backslash separator, which assumes Windows paths.
             string Where = Path.GetDirectoryName(FileName) + @"\";
+            // Media already in the project's folder is the file itself, so it is neither deleted
+            // nor copied.
+            string Folder = Path.GetDirectoryName(Path.GetFullPath(FileName));
             if (lneedToCopySound)
             {
                 string FName = Path.GetFileName(lPathToWavFile);
-                if (File.Exists(Where + FName))
-                    File.Delete(Where + FName);
-                File.Copy(lPathToWavFile, Where + FName);
+                if (!string.Equals(Path.GetDirectoryName(Path.GetFullPath(lPathToWavFile)), Folder, StringComparison.OrdinalIgnoreCase))
+                {
+                    if (File.Exists(Where + FName))
+                        File.Delete(Where + FName);
+                    File.Copy(lPathToWavFile, Where + FName);
+                }
                 lneedToCopySound = false;
             }
             if (lneedToCopyVideo)
             {
                 string FName = Path.GetFileName(lVideoFile);
-                if (File.Exists(Where + FName))
-                    File.Delete(Where + FName);
-                File.Copy(lVideoFile, Where + FName);
+                if (!string.Equals(Path.GetDirectoryName(Path.GetFullPath(lVideoFile)), Folder, StringComparison.OrdinalIgnoreCase))
+                {
+                    if (File.Exists(Where + FName))
+                        File.Delete(Where + FName);
+                    File.Copy(lVideoFile, Where + FName);
+                }
                 // The video path is repointed to the copy. PathToWavFile keeps its old value.
                 VideoFile = Where + FName;
                 lneedToCopyVideo = false;
