@@ -33,7 +33,8 @@ namespace Tests
                 record.Segments.Add(new SoundSegment(1000, 3000));
                 RemoteRecord.Instance.Create(record);
                 int changes = 0;
-                RemoteRecord.Instance.RecordChanged += () => changes++;
+                RemoteRecord.RecordChangedHandler count = () => changes++;
+                RemoteRecord.Instance.RecordChanged += count;
                 RemotingServices.Marshal(RemoteRecord.Instance, "RemoteRecord");
 
                 RemoteRecord remote = (RemoteRecord)Activator.GetObject(typeof(RemoteRecord), "tcp://127.0.0.1:" + port + "/RemoteRecord");
@@ -55,6 +56,11 @@ namespace Tests
                 Assert.Equal(8000, sound.SamplingRate);
                 Assert.Equal(Enumerable.Range(1000, 1990), sound.Samples.Take(1990));
                 Assert.NotNull(first.GetSound());
+
+                // With nobody listening, a segment is still handed out.
+                RemoteRecord.Instance.RecordChanged -= count;
+                record.Segments.Add(new SoundSegment(2000, 3000));
+                Assert.NotNull(remote.GetNextSegment());
             }
             finally { ChannelServices.UnregisterChannel(channel); }
         }

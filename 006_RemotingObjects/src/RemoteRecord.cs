@@ -60,7 +60,7 @@ namespace RemotingObjects
                     if (seg.Status == SoundSegment.StatusEnum.NotStarted)
                     {
                         instance.Record.Segments[i].Status = SoundSegment.StatusEnum.Started;
-                        instance.RecordChanged();
+                        if (instance.RecordChanged != null) instance.RecordChanged();
                         return new RemoteSegment(seg, instance, i);
                     }
                     i++;
@@ -74,14 +74,14 @@ namespace RemotingObjects
             if (instance.Record.Segments[SegmentNum].Status != Status)
             {
                 instance.Record.Segments[SegmentNum].Status = Status;
-                instance.RecordChanged();
+                if (instance.RecordChanged != null) instance.RecordChanged();
             }
         }
 
         public void SetSegmentText(int SegmentNum, string Text)
         {
             instance.Record.Segments[SegmentNum].Rtf = Text;
-            instance.RecordChanged();
+            if (instance.RecordChanged != null) instance.RecordChanged();
         }
     }
 }
