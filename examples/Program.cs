@@ -48,7 +48,7 @@ class Examples
         while (!string.IsNullOrEmpty(line = Console.ReadLine()))
             processor.Send(line + " <EOF>");
         processor.Close();
-        // Close leaves a receiving thread waiting for the server to hang up.
+        // Ends the process through kernel32's ExitProcess (a stand-in here).
         Utils.ExitProcess(0);
     }
 
