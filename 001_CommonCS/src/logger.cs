@@ -37,7 +37,7 @@ namespace CommonCS
  		    {
 			// Line format is time, tab, level, tab, text; the level is written but never compared
 			// with any threshold here.
-			file.WriteLine(Utils.GetTime()+"\t"+level+"\t"+TraceLine);;
+			file.WriteLine(Utils.GetTime()+"\t"+level+"\t"+TraceLine);
 
 		    }
 		    file.Close();

@@ -77,12 +77,12 @@ namespace CommonCS
             try 
             {              
                 // Retrieve the socket from the state object.
-                Socket old_client = (Socket) ar.AsyncState;
+                Socket client = (Socket) ar.AsyncState;
                 // Complete the connection.
-                old_client.EndConnect(ar);
+                client.EndConnect(ar);
                 Console.WriteLine("Socket connected to {0}",
-                    old_client.RemoteEndPoint.ToString());
-                parentForm.UpdateUI("Socket connected to "+old_client.RemoteEndPoint.ToString()+"\r\n");
+                    client.RemoteEndPoint.ToString());
+                parentForm.UpdateUI("Socket connected to "+client.RemoteEndPoint.ToString()+"\r\n");
                 // Signal that the connection has been made.
                 connectDone.Set();
             } 
@@ -185,9 +185,9 @@ namespace CommonCS
             try 
             {
                 // Retrieve the socket from the state object.
-                Socket jclient = (Socket) ar.AsyncState;
+                Socket client = (Socket) ar.AsyncState;
 		        // Complete sending the data to the remote device.
-                int bytesSent = jclient.EndSend(ar);
+                int bytesSent = client.EndSend(ar);
                 Console.WriteLine("Sent {0} bytes to server.", bytesSent);
                 // Signal that all bytes have been sent.
                 sendDone.Set();
