@@ -66,8 +66,6 @@ namespace LorvaVan
             // Only lags up to this index are turned into autocorrelation values and searched.
             brent_ixmax = (long)Math.Floor(nsamp_window * interpolation_depth);
             Autocorrelation = new double[nsamp_window];
-            Window = new double[nsamp_window];
-            HannWindow = new double[nsamp_window];
             Window = Windows.Window(nsamp_window);
             HannWindow = Windows.Hanning(nsamp_window);
             nsampFFT = 1;
@@ -209,7 +207,7 @@ namespace LorvaVan
                 // The bound i < brent_ixmax keeps the read of i + 1 inside the filled range.
                 for (long i = 1; i < nsampPeriod && i < brent_ixmax; i++)
                 {
-                    if (Autocorrelation[i] > voicingThreshold * 1 && Autocorrelation[i] > Autocorrelation[i - 1] && Autocorrelation[i] >= Autocorrelation[i + 1])
+                    if (Autocorrelation[i] > voicingThreshold && Autocorrelation[i] > Autocorrelation[i - 1] && Autocorrelation[i] >= Autocorrelation[i + 1])
                     {
                         int place = 0;
                         /*
