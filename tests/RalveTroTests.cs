@@ -112,7 +112,7 @@ namespace Tests
             EditHotstringsDialogDriver dialog = new EditHotstringsDialogDriver(hotstrings);
             dialog.Set("keyTextBox", "ty");
             dialog.Set("valueTextBox", "thank you");
-            dialog.Click("button1");
+            dialog.Click("addHotstringButton");
             Assert.Equal("thank you", hotstrings["ty"]);
             Assert.Equal(new object[] { "brb|be right back", "ty|thank you" }, dialog.List.Items.Cast<object>());
 
@@ -125,7 +125,7 @@ namespace Tests
             // A key may hold the '|' that the rows put between key and value.
             dialog.Set("keyTextBox", "a|b");
             dialog.Set("valueTextBox", "c");
-            dialog.Click("button1");
+            dialog.Click("addHotstringButton");
             dialog.List.SelectedIndex = 0;
             Assert.Equal(new[] { "a|b", "c" }, new[] { dialog.Form.Controls["keyTextBox"].Text, dialog.Form.Controls["valueTextBox"].Text });
             dialog.Click("deleteHotstringButton");

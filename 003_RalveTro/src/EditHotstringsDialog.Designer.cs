@@ -32,7 +32,7 @@ namespace RalveTro
             this.keyTextBox = new System.Windows.Forms.TextBox();
             this.valueTextLabel = new System.Windows.Forms.Label();
             this.valueTextBox = new System.Windows.Forms.TextBox();
-            this.button1 = new System.Windows.Forms.Button();
+            this.addHotstringButton = new System.Windows.Forms.Button();
             this.existingHotstringsLabel = new System.Windows.Forms.Label();
             this.hotstringsListbox = new System.Windows.Forms.ListBox();
             this.deleteHotstringButton = new System.Windows.Forms.Button();
@@ -71,15 +71,15 @@ namespace RalveTro
             this.valueTextBox.Size = new System.Drawing.Size(210, 20);
             this.valueTextBox.TabIndex = 3;
             // 
-            // button1
+            // addHotstringButton
             // 
-            this.button1.Location = new System.Drawing.Point(414, 40);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(134, 23);
-            this.button1.TabIndex = 4;
-            this.button1.Text = "Add/Change Hotsrting";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this.addHotstringButton.Location = new System.Drawing.Point(414, 40);
+            this.addHotstringButton.Name = "addHotstringButton";
+            this.addHotstringButton.Size = new System.Drawing.Size(134, 23);
+            this.addHotstringButton.TabIndex = 4;
+            this.addHotstringButton.Text = "Add/Change Hotsrting";
+            this.addHotstringButton.UseVisualStyleBackColor = true;
+            this.addHotstringButton.Click += new System.EventHandler(this.addHotstringButton_Click);
             // 
             // existingHotstringsLabel
             // 
@@ -128,7 +128,7 @@ namespace RalveTro
             this.Controls.Add(this.deleteHotstringButton);
             this.Controls.Add(this.hotstringsListbox);
             this.Controls.Add(this.existingHotstringsLabel);
-            this.Controls.Add(this.button1);
+            this.Controls.Add(this.addHotstringButton);
             this.Controls.Add(this.valueTextBox);
             this.Controls.Add(this.valueTextLabel);
             this.Controls.Add(this.keyTextBox);
@@ -150,7 +150,7 @@ namespace RalveTro
 		private System.Windows.Forms.TextBox keyTextBox;
 		private System.Windows.Forms.Label valueTextLabel;
 		private System.Windows.Forms.TextBox valueTextBox;
-		private System.Windows.Forms.Button button1;
+		private System.Windows.Forms.Button addHotstringButton;
 		private System.Windows.Forms.Label existingHotstringsLabel;
 		private System.Windows.Forms.ListBox hotstringsListbox;
 		private System.Windows.Forms.Button deleteHotstringButton;

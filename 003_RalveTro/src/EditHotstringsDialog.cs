@@ -58,7 +58,7 @@ namespace RalveTro
 		/// </summary>
 		/// <param name="sender"></param>
 		/// <param name="e"></param>
-		private void button1_Click(object sender, EventArgs e)
+		private void addHotstringButton_Click(object sender, EventArgs e)
 		{
 			//check for empty text
 			if (string.IsNullOrEmpty(this.keyTextBox.Text))
@@ -76,12 +76,12 @@ namespace RalveTro
 					lHotstrings[this.keyTextBox.Text] = this.valueTextBox.Text;
 				}
 			}
-			else //add hotsrting to dictionary
+			else //add hotstring to dictionary
 			{
 				lHotstrings[this.keyTextBox.Text] = this.valueTextBox.Text;
 			}
 
-			//update hotsring listbox with new values
+			//update hotstring listbox with new values
 			DisplayHotstrings();
 		}
 
@@ -100,7 +100,7 @@ namespace RalveTro
 				string k = new List<string>(lHotstrings.Keys)[this.hotstringsListbox.SelectedIndex];
 				lHotstrings.Remove(k);
 
-				//update hotsring listbox with new values
+				//update hotstring listbox with new values
 				DisplayHotstrings();
 			}
 

@@ -66,26 +66,21 @@ namespace RalveTro
 
             // Word lists, the dictionary folder and hotstrings are all resolved relative to the
             // assembly's directory, not the working directory.
-            string temp = System.IO.Path.GetDirectoryName(this.GetType().Assembly.Location);
-            temp += "\\Resources\\TextHelper.txt";
-            textHelper.importFromFile(temp);
+            string path = System.IO.Path.GetDirectoryName(this.GetType().Assembly.Location);
+            textHelper.importFromFile(path + "\\Resources\\TextHelper.txt");
 
 
-            temp = System.IO.Path.GetDirectoryName(this.GetType().Assembly.Location);
-            temp += "\\Resources\\dic\\";
             // Only the folder is set here. SetSpellcheckerDictionary picks the file inside it.
-            SpellChecker.Dictionary.DictionaryFolder = temp;
+            SpellChecker.Dictionary.DictionaryFolder = path + "\\Resources\\dic\\";
 
-            SpellChecker.ReplacedWord += new NetSpell.SpellChecker.Spelling.ReplacedWordEventHandler(this.SpellCheker_ReplacedWord);
+            SpellChecker.ReplacedWord += new NetSpell.SpellChecker.Spelling.ReplacedWordEventHandler(this.SpellChecker_ReplacedWord);
             SpellChecker.DeletedWord += new NetSpell.SpellChecker.Spelling.DeletedWordEventHandler(this.SpellChecker_DeletedWord);
             this.KeyUp += new KeyEventHandler(RalveTro_KeyUp);
             this.MouseUp+=new MouseEventHandler(RalveTro_MouseUp);
             textBoxMenuStrip.ItemClicked += new ToolStripItemClickedEventHandler(textBoxMenuStrip_ItemClicked);
 
             Hotstrings = new TextHelper.HotstringReplacer();
-            temp = System.IO.Path.GetDirectoryName(this.GetType().Assembly.Location);
-            temp += "\\Resources\\Hotstrings.txt";
-            Hotstrings.LoadFromFile(temp);
+            Hotstrings.LoadFromFile(path + "\\Resources\\Hotstrings.txt");
         }
 
         void textBoxMenuStrip_ItemClicked(object sender, ToolStripItemClickedEventArgs e)
@@ -152,7 +147,7 @@ namespace RalveTro
             // pass.
             if (!(((e.KeyCode >= Keys.A && e.KeyCode <= Keys.Z)
                 || (e.KeyCode >= Keys.D0 && e.KeyCode <= Keys.D9)
-                || (e.KeyValue >= 0xBC && e.KeyValue <= 0xBF)   // , - . /                
+                || (e.KeyCode >= Keys.Oemcomma && e.KeyCode <= Keys.OemQuestion)   // , - . /                
                 || e.KeyCode == Keys.Delete)
                 || e.KeyCode == Keys.Back))
             {                
@@ -174,7 +169,7 @@ namespace RalveTro
 
         private void RalveTro_KeyPress(object sender, KeyPressEventArgs e)
         {
-            if (e.KeyChar == (Char)32)
+            if (e.KeyChar == ' ')
             {
                 ReplaceWithHotstring();
                 textHelper.addWord();
@@ -183,7 +178,7 @@ namespace RalveTro
 
         }
 
-        private void SpellCheker_ReplacedWord(object sender, ReplaceWordEventArgs e)
+        private void SpellChecker_ReplacedWord(object sender, ReplaceWordEventArgs e)
         {
             base.Select(e.TextIndex, e.Word.Length);
             this.textHelper.removeWord(this.SelectedText);
@@ -221,7 +216,7 @@ namespace RalveTro
             parsing = true;
             LockWindowUpdate(this.Handle); 
 
-            words = wordEx.Matches(this.Text.ToString());
+            words = wordEx.Matches(this.Text);
             int selectionStart = this.SelectionStart;
             int selectionLength = this.SelectionLength;
             // All underlining is cleared first so that words which are now correct, or text that
@@ -251,7 +246,7 @@ namespace RalveTro
             SelectionUnderlineStyle = UnderlineStyle.None;
             parsing = false;
 
-            LockWindowUpdate((IntPtr)0); 
+            LockWindowUpdate(IntPtr.Zero); 
             
         }
 
@@ -290,14 +285,11 @@ namespace RalveTro
 
         public void SaveSettings()
         {
-            string temp = System.IO.Path.GetDirectoryName(this.GetType().Assembly.Location);
-            temp += "\\Resources\\TextHelper.txt";
-            textHelper.exportToFile(temp);
+            string path = System.IO.Path.GetDirectoryName(this.GetType().Assembly.Location);
+            textHelper.exportToFile(path + "\\Resources\\TextHelper.txt");
 
 
-             temp = System.IO.Path.GetDirectoryName(this.GetType().Assembly.Location);
-            temp += "\\Resources\\Hotstrings.txt";
-            Hotstrings.SaveToFile(temp);
+            Hotstrings.SaveToFile(path + "\\Resources\\Hotstrings.txt");
            
         }
 
@@ -327,10 +319,8 @@ namespace RalveTro
             // Starts one left of the caret so the space that triggered the call is left out of the
             // word.
             int selectionStart = SelectionStart-1;
-            int selectionLength = SelectionStart - 1;
+            int wordStart = SelectionStart - 1;
 
-            // Despite its name, selectionLength ends up holding the word's start index, and Select
-            // uses it that way below.
             int tempSelectionStart = selectionStart - 1;
             
 
@@ -339,17 +329,17 @@ namespace RalveTro
                 
                 if (Text[tempSelectionStart] == ' ')
                 {
-                    selectionLength = tempSelectionStart+1;
+                    wordStart = tempSelectionStart+1;
                     break;
                 }
                 else if (tempSelectionStart == 0)
                 {
-                    selectionLength = tempSelectionStart;
+                    wordStart = tempSelectionStart;
                     break;
                 }
                 else if (Text[tempSelectionStart-1] == '\n')
                 {
-                    selectionLength = tempSelectionStart;
+                    wordStart = tempSelectionStart;
                     break;
                 }
                     
@@ -359,7 +349,7 @@ namespace RalveTro
 
             // Example: in "ab cd " with the caret at 6, the scan stops at the space at index 2, so
             // this selects index 3 to 4 ("cd").
-            Select(selectionLength, selectionStart - selectionLength);
+            Select(wordStart, selectionStart - wordStart);
         }
 
 
@@ -410,11 +400,11 @@ namespace RalveTro
 
         public void SelectWordFromPosition(int position)
         {
-            int selectionStart=0, selectionLenght=0;
-            getWordStartAndLengthFromPosition(position, out selectionStart, out selectionLenght);
-            if (selectionLenght > 0)
+            int selectionStart=0, selectionLength=0;
+            getWordStartAndLengthFromPosition(position, out selectionStart, out selectionLength);
+            if (selectionLength > 0)
             {
-                this.Select(selectionStart, selectionLenght);
+                this.Select(selectionStart, selectionLength);
             }
         }
 
@@ -441,7 +431,7 @@ namespace RalveTro
             // made.
             SelectionStart = SelectionStart + 1;
 
-            LockWindowUpdate((IntPtr)0); 
+            LockWindowUpdate(IntPtr.Zero); 
 
         }
 
