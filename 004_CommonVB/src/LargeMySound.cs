@@ -51,11 +51,8 @@ namespace CommonVB
             }
             catch (Exception ex)
             {
-                ProjectData.SetProjectError(ex);
-                var e = ex;
-                Console.WriteLine(e.ToString());
+                Console.WriteLine(ex.ToString());
                 if (WavStrm != null) WavStrm.Close();
-                ProjectData.ClearProjectError();
             }
         }
 
@@ -120,7 +117,7 @@ namespace CommonVB
             char[] s;
             long p, q;
             char[] ss;
-            byte[] r = new byte[20 + 1];
+            byte[] r;
             int j, k;
             q = LocateChunk("fmt ");
             if (q == -1L)
@@ -211,17 +208,12 @@ namespace CommonVB
             int[] arr;
             long l;
             byte p;
-            EndOfStreamException e;
             long n;
             byte q;
-            EndOfStreamException e2;
             long m;
             byte t;
-            EndOfStreamException e3;
             long u;
             byte v;
-            EndOfStreamException e4;
-            Exception ex;
             try
             {
                 WavStrm = new FileStream(FileName, FileMode.Open, FileAccess.Read);
@@ -232,7 +224,6 @@ namespace CommonVB
                 // Entries past the end of the file stay zero, because reading stops at end of
                 // stream.
                 arr = new int[checked((int)(PosEnd - PosStart) + 1)];
-                j = checked(_NByteSempl * (_NChanels - 1));
                 // Block align divided by channels is the byte width of one channel sample. Only
                 // widths 1, 2, 4 and 8 are read; any other width returns an all-zero array.
                 if ((double)_NByteSempl / (double)_NChanels == 2d)
@@ -252,11 +243,8 @@ namespace CommonVB
                                     s = WavRdr.ReadInt16();
                             }
                         }
-                        catch (EndOfStreamException ex2)
+                        catch (EndOfStreamException)
                         {
-                            ProjectData.SetProjectError(ex2);
-                            e = ex2;
-                            ProjectData.ClearProjectError();
                             break;
                         }
                     }
@@ -277,11 +265,8 @@ namespace CommonVB
                                     s = WavRdr.ReadInt32();
                             }
                         }
-                        catch (EndOfStreamException ex3)
+                        catch (EndOfStreamException)
                         {
-                            ProjectData.SetProjectError(ex3);
-                            e2 = ex3;
-                            ProjectData.ClearProjectError();
                             break;
                         }
                     }
@@ -304,11 +289,8 @@ namespace CommonVB
                                     s = WavRdr.ReadByte();
                             }
                         }
-                        catch (EndOfStreamException ex4)
+                        catch (EndOfStreamException)
                         {
-                            ProjectData.SetProjectError(ex4);
-                            e3 = ex4;
-                            ProjectData.ClearProjectError();
                             break;
                         }
                     }
@@ -335,11 +317,8 @@ namespace CommonVB
                                     s = checked((int)WavRdr.ReadInt64());
                             }
                         }
-                        catch (EndOfStreamException ex5)
+                        catch (EndOfStreamException)
                         {
-                            ProjectData.SetProjectError(ex5);
-                            e4 = ex5;
-                            ProjectData.ClearProjectError();
                             break;
                         }
                     }
@@ -348,14 +327,11 @@ namespace CommonVB
                 WavRdr.BaseStream.Close();
                 result = arr;
             }
-            catch (Exception ex6)
+            catch (Exception ex)
             {
-                ProjectData.SetProjectError(ex6);
-                ex = ex6;
                 Interaction.MsgBox("Sound file is not available\\n" + ex.ToString());
                 if (WavStrm != null) WavStrm.Close();
                 result = null;
-                ProjectData.ClearProjectError();
             }
 
             return result;

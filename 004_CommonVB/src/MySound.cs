@@ -54,7 +54,7 @@ namespace CommonVB
 				//Открываем файл
 				System.IO.FileStream FS = new System.IO.FileStream(WavFileName, System.IO.FileMode.Open);
 				//Массив, куда считываем
-				this._SoundArray = new byte[(int)FS.Length - 1 + 1];
+				this._SoundArray = new byte[(int)FS.Length];
 				// A single Read call is trusted to fill the whole buffer.
 				FS.Read(this._SoundArray, 0, (int)FS.Length);
 				FS.Close();
@@ -79,7 +79,7 @@ namespace CommonVB
                     // stereo 16-bit that is 4 / 2 = 2, and frame i starts at 44 + i * 4.
                     if (this._NByteSempl / (double)this._NChanels == 2)
                     {
-                        this.Samples[i] = (int)System.BitConverter.ToInt16(this._SoundArray, 44 + (i * 2 * this._NChanels));
+                        this.Samples[i] = System.BitConverter.ToInt16(this._SoundArray, 44 + (i * 2 * this._NChanels));
                     }
                     else if (this._NByteSempl / (double)this._NChanels == 4)
                     {
@@ -89,7 +89,7 @@ namespace CommonVB
                     {
                         // 8-bit data is stored unsigned, so these values are in 0..255, not
                         // centred on zero.
-                        this.Samples[i] = (int)this._SoundArray[44 + (i * this._NChanels)];
+                        this.Samples[i] = this._SoundArray[44 + (i * this._NChanels)];
                     }
                 }
                 this.FileName = WavFileName;
@@ -118,7 +118,7 @@ namespace CommonVB
             {
                 if (this._NByteSempl / (double)this._NChanels == 2)
                 {
-                    this.Samples[i] = (int)System.BitConverter.ToInt16(this._SoundArray, 44 + (i * 2 * this._NChanels));
+                    this.Samples[i] = System.BitConverter.ToInt16(this._SoundArray, 44 + (i * 2 * this._NChanels));
                 }
                 else if (this._NByteSempl / (double)this._NChanels == 4)
                 {
@@ -126,7 +126,7 @@ namespace CommonVB
                 }
                 else if (this._NByteSempl / (double)this._NChanels == 1)
                 {
-                    this.Samples[i] = (int)this._SoundArray[44 + (i * this._NChanels)];
+                    this.Samples[i] = this._SoundArray[44 + (i * this._NChanels)];
                 }
             }
 		}
@@ -205,11 +205,10 @@ namespace CommonVB
             int Size;
             // Byte-array source: read 2 or 4 bytes at SourceIndex into Target, using Target's own
             // size. Any other source: write its bytes into the Target array at SourceIndex.
-            if ((object)Source.GetType() == (object)typeof(byte[]))
+            if (Source.GetType() == typeof(byte[]))
 			{
 				// The block is as large as Target's type; Target itself is not passed.
-				object[] Args0 = new object[] {System.Runtime.InteropServices.Marshal.SizeOf(Target)};
-				object[] Args = Args0;
+				object[] Args = new object[] {System.Runtime.InteropServices.Marshal.SizeOf(Target)};
 				bool[] CopyBack = new bool[] {false};
                 object ObjAddr = NewLateBinding.LateGet(null, typeof(System.Runtime.InteropServices.Marshal), "AllocHGlobal", Args, null, null, CopyBack); if (CopyBack[0]) Target = Args[0];
 				if (ObjAddr == null)
@@ -219,8 +218,7 @@ namespace CommonVB
                 Addr = m;
                 Size = System.Runtime.InteropServices.Marshal.SizeOf(Target);
 
-				Args0 = new object[] {Source, SourceIndex, Addr, Size};
-				Args = Args0;
+				Args = new object[] {Source, SourceIndex, Addr, Size};
 				CopyBack = new bool[] {true, true, true, true};
                 NewLateBinding.LateCall(null, typeof(System.Runtime.InteropServices.Marshal), "Copy", Args, null, null, CopyBack, true);
                 if (CopyBack[0]) Source = Args[0]; if (CopyBack[1]) SourceIndex = (int)Conversions.ChangeType(Args[1], typeof(int)); if (CopyBack[2]) Addr = (System.IntPtr)Conversions.ChangeType(Args[2], typeof(System.IntPtr)); if (CopyBack[3]) Size = (int)Conversions.ChangeType(Args[3], typeof(int));
@@ -238,8 +236,7 @@ namespace CommonVB
 			else
 			{
 				// The block is as large as Source's type; Source itself is not passed.
-				object[] Args0 = new object[] {System.Runtime.InteropServices.Marshal.SizeOf(Source)};
-				object[] Args2 = Args0;
+				object[] Args2 = new object[] {System.Runtime.InteropServices.Marshal.SizeOf(Source)};
 				bool[] CopyBack = new bool[] {false};
                 object ObjAddr = NewLateBinding.LateGet(null, typeof(System.Runtime.InteropServices.Marshal), "AllocHGlobal", Args2, null, null, CopyBack); if (CopyBack[0]) Source = Args2[0];
 				if (ObjAddr == null)
@@ -251,15 +248,14 @@ namespace CommonVB
 				switch (Size)
 				{
 					case 2:
-                        Args0 = new object[] { Addr, Source }; Args2 = Args0; CopyBack = new bool[] { true, true }; NewLateBinding.LateCall(null, typeof(System.Runtime.InteropServices.Marshal), "WriteInt16", Args2, null, null, CopyBack, true); if (CopyBack[0]) Addr = (System.IntPtr)Conversions.ChangeType(Args2[0], typeof(System.IntPtr)); if (CopyBack[1]) Source = Args2[1];
+                        Args2 = new object[] { Addr, Source }; CopyBack = new bool[] { true, true }; NewLateBinding.LateCall(null, typeof(System.Runtime.InteropServices.Marshal), "WriteInt16", Args2, null, null, CopyBack, true); if (CopyBack[0]) Addr = (System.IntPtr)Conversions.ChangeType(Args2[0], typeof(System.IntPtr)); if (CopyBack[1]) Source = Args2[1];
 						break;
 					case 4:
 						System.Runtime.InteropServices.Marshal.WriteInt32(Addr, Conversions.ToInteger(Source));
 						break;
 				}
 
-				Args0 = new object[] {Addr, Target, SourceIndex, Size};
-				Args2 = Args0;
+				Args2 = new object[] {Addr, Target, SourceIndex, Size};
 				CopyBack = new bool[] {true, true, true, true};
                 NewLateBinding.LateCall(null, typeof(System.Runtime.InteropServices.Marshal), "Copy", Args2, null, null, CopyBack, true);
                 if (CopyBack[0]) Addr = (System.IntPtr)Conversions.ChangeType(Args2[0], typeof(System.IntPtr)); if (CopyBack[1]) Target = Args2[1]; if (CopyBack[2]) SourceIndex = (int)Conversions.ChangeType(Args2[2], typeof(int)); if (CopyBack[3]) Size = (int)Conversions.ChangeType(Args2[3], typeof(int));
@@ -277,17 +273,15 @@ namespace CommonVB
 			System.Runtime.InteropServices.GCHandle ObjGCH;
 			System.IntPtr Addr;
 			int Size;
-			object[] Args0;
 			object[] Args;
 			bool[] CopyBack;
-			if ((object)Source.GetType() == (object)typeof(byte[]))
+			if (Source.GetType() == typeof(byte[]))
 			{
 				ObjGCH = System.Runtime.InteropServices.GCHandle.Alloc(Target, System.Runtime.InteropServices.GCHandleType.Pinned);
                 Addr = ObjGCH.AddrOfPinnedObject();
 				Size = System.Runtime.InteropServices.Marshal.SizeOf(Target);
 
-				Args0 = new object[] {Source, SourceIndex, Addr, Size};
-				Args = Args0;
+				Args = new object[] {Source, SourceIndex, Addr, Size};
 				CopyBack = new bool[] {true, true, true, true};
                 NewLateBinding.LateCall(null, typeof(System.Runtime.InteropServices.Marshal), "Copy", Args, null, null, CopyBack, true);
                 if (CopyBack[0]) Source = Args[0]; if (CopyBack[1]) SourceIndex = (int)Conversions.ChangeType(Args[1], typeof(int)); if (CopyBack[2]) Addr = (System.IntPtr)Conversions.ChangeType(Args[2], typeof(System.IntPtr)); if (CopyBack[3]) Size = (int)Conversions.ChangeType(Args[3], typeof(int));
@@ -311,15 +305,14 @@ namespace CommonVB
 				switch (Size)
 				{
 					case 2:
-                        Args0 = new object[] { Addr, Source }; Args = Args0; CopyBack = new bool[] { true, true }; NewLateBinding.LateCall(null, typeof(System.Runtime.InteropServices.Marshal), "WriteInt16", Args, null, null, CopyBack, true); if (CopyBack[0]) Addr = (System.IntPtr)Conversions.ChangeType(Args[0], typeof(System.IntPtr)); if (CopyBack[1]) Source = Args[1];
+                        Args = new object[] { Addr, Source }; CopyBack = new bool[] { true, true }; NewLateBinding.LateCall(null, typeof(System.Runtime.InteropServices.Marshal), "WriteInt16", Args, null, null, CopyBack, true); if (CopyBack[0]) Addr = (System.IntPtr)Conversions.ChangeType(Args[0], typeof(System.IntPtr)); if (CopyBack[1]) Source = Args[1];
 						break;
 					case 4:
 						System.Runtime.InteropServices.Marshal.WriteInt32(Addr, Conversions.ToInteger(Source));
 						break;
 				}
 
-				Args0 = new object[] {Addr, Target, SourceIndex, Size};
-				Args = Args0;
+				Args = new object[] {Addr, Target, SourceIndex, Size};
 				CopyBack = new bool[] {true, true, true, true};
                 NewLateBinding.LateCall(null, typeof(System.Runtime.InteropServices.Marshal), "Copy", Args, null, null, CopyBack, true);
                 if (CopyBack[0]) Addr = (System.IntPtr)Conversions.ChangeType(Args[0], typeof(System.IntPtr)); if (CopyBack[1]) Target = Args[1]; if (CopyBack[2]) SourceIndex = (int)Conversions.ChangeType(Args[2], typeof(int)); if (CopyBack[3]) Size = (int)Conversions.ChangeType(Args[3], typeof(int));
@@ -337,7 +330,7 @@ namespace CommonVB
 			// The appended array is copied whole, header included, and the header of the combined
 			// array is not updated. Each appended piece should be a complete WAV of its own,
 			// because PlaySound plays each one alone.
-			this._SoundArray = (byte[])Utils.CopyArray(this._SoundArray, new byte[OldSize + SndArray.Length - 1 + 1]);
+			this._SoundArray = (byte[])Utils.CopyArray(this._SoundArray, new byte[OldSize + SndArray.Length]);
 			SndArray.CopyTo(this._SoundArray, OldSize);
 			// Layout: element 0 is the length of the original sound, which is also the offset of
 			// the first appended piece. Each later element is the length of one appended piece.
@@ -363,7 +356,7 @@ namespace CommonVB
 			int Length = SndArray.Length - 44;
 
 			//Изменяем размер файла
-			this._SoundArray = (byte[])Utils.CopyArray(this._SoundArray, new byte[OldSize + Length - 1 + 1]);
+			this._SoundArray = (byte[])Utils.CopyArray(this._SoundArray, new byte[OldSize + Length]);
 			//Вставляем
 			Array.Copy(SndArray, 44, this._SoundArray, OldSize, Length);
 
@@ -387,7 +380,7 @@ namespace CommonVB
 		{
             // _NByteSempl is the block size of a whole frame, so this is one point a frame.
             int PointsNumber = (int)System.Math.Round((this._SoundArray.Length - 44) / (double)this._NByteSempl);
-			System.Drawing.PointF[] SoundPoints = new System.Drawing.PointF[PointsNumber - 1 + 1];
+			System.Drawing.PointF[] SoundPoints = new System.Drawing.PointF[PointsNumber];
 
 			short Sample;
 			int intSample;
@@ -396,22 +389,22 @@ namespace CommonVB
             int index = PointsNumber - 1;
             for (i = 0; i <= index; i++)
             {
-                SoundPoints[i].X = (float)i;
+                SoundPoints[i].X = i;
                 // As in the constructors, the width of one channel's sample decides, and the first
                 // channel of each frame is read.
                 if (this._NByteSempl / (double)this._NChanels == 2)
                 {
                     Sample = System.BitConverter.ToInt16(this._SoundArray, 44 + (i * 2 * this._NChanels));
-                    SoundPoints[i].Y = (float)Sample;
+                    SoundPoints[i].Y = Sample;
                 }
                 else if (this._NByteSempl / (double)this._NChanels == 4)
                 {
                     intSample = System.BitConverter.ToInt32(this._SoundArray, 44 + (i * 4 * this._NChanels));
-                    SoundPoints[i].Y = (float)intSample;
+                    SoundPoints[i].Y = intSample;
                 }
                 else if (this._NByteSempl / (double)this._NChanels == 1)
                 {
-                    SoundPoints[i].Y = (float)this._SoundArray[44 + (i * this._NChanels)];
+                    SoundPoints[i].Y = this._SoundArray[44 + (i * this._NChanels)];
                 }
             }
 			return SoundPoints;
@@ -436,13 +429,13 @@ namespace CommonVB
 				this.MyMove(this._SoundArray, ref Value, 4);
                 CutLength = Conversions.ToInteger(Value);
 				CutLength = CutLength + 8;
-				SoundArray = new byte[CutLength - 1 + 1];
+				SoundArray = new byte[CutLength];
 				Array.Copy(this._SoundArray, 0, SoundArray, 0, CutLength);
 			}
 
 			// Created only now, so a failure above leaves no open or emptied file.
 			System.IO.FileStream FS = new System.IO.FileStream(FileName, System.IO.FileMode.Create);
-			FS.Write(SoundArray, 0,(int) SoundArray.Length);
+			FS.Write(SoundArray, 0, SoundArray.Length);
 			FS.Close();
 		}
 
@@ -463,7 +456,7 @@ namespace CommonVB
                 // 500 bytes from 1044, then 300 bytes from 1544.
                 for (Counter = 0; Counter <= this._SegmentsArray.Length - 2; Counter++)
                 {
-                    TempSound = new byte[this._SegmentsArray[Counter + 1] - 1 + 1];
+                    TempSound = new byte[this._SegmentsArray[Counter + 1]];
                     Brk = Brk + this._SegmentsArray[Counter];
                     Array.Copy(this._SoundArray, Brk, TempSound, 0, this._SegmentsArray[Counter + 1]);
                     //Массив с одним сегментом
