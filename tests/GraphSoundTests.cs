@@ -54,7 +54,7 @@ namespace Tests
             Click(graph, MouseButtons.Right, 200);
             ((ToolStripMenuItem)Field(graph, "setMarkToolStripMenuItem")).PerformClick();
             Click(graph, MouseButtons.Right, 502);
-            ((ToolStripMenuItem)Field(graph, "toolStripMenuItem1")).PerformClick();
+            ((ToolStripMenuItem)Field(graph, "removeMarkToolStripMenuItem")).PerformClick();
             Assert.Equal(new[] { "set 5000", "set 2000,5000", "removed 2000" }, events);
 
             // A new sound, and then none, are painted at once.

@@ -41,7 +41,7 @@ namespace GraphSound
         private System.Windows.Forms.ContextMenuStrip graphControlContextMenu;
         private System.Windows.Forms.ToolStripMenuItem setMarkToolStripMenuItem;
         private System.Windows.Forms.ContextMenuStrip markContextMenu;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem1;
+        private System.Windows.Forms.ToolStripMenuItem removeMarkToolStripMenuItem;
         private System.ComponentModel.IContainer components = null;
         
         protected override void Dispose(bool disposing)
@@ -65,7 +65,7 @@ namespace GraphSound
             this.graphControlContextMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.setMarkToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.markContextMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
-            this.toolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
+            this.removeMarkToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.graphControlContextMenu.SuspendLayout();
             this.markContextMenu.SuspendLayout();
             this.SuspendLayout();
@@ -87,16 +87,16 @@ namespace GraphSound
             // markContextMenu
             // 
             this.markContextMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.toolStripMenuItem1});
-            this.markContextMenu.Name = "graphControlContextMenu";
+            this.removeMarkToolStripMenuItem});
+            this.markContextMenu.Name = "markContextMenu";
             this.markContextMenu.Size = new System.Drawing.Size(151, 26);
             // 
-            // toolStripMenuItem1
+            // removeMarkToolStripMenuItem
             // 
-            this.toolStripMenuItem1.Name = "toolStripMenuItem1";
-            this.toolStripMenuItem1.Size = new System.Drawing.Size(150, 22);
-            this.toolStripMenuItem1.Text = "Remove Mark";
-            this.toolStripMenuItem1.Click += new System.EventHandler(this.toolStripMenuItem1_Click);
+            this.removeMarkToolStripMenuItem.Name = "removeMarkToolStripMenuItem";
+            this.removeMarkToolStripMenuItem.Size = new System.Drawing.Size(150, 22);
+            this.removeMarkToolStripMenuItem.Text = "Remove Mark";
+            this.removeMarkToolStripMenuItem.Click += new System.EventHandler(this.removeMarkToolStripMenuItem_Click);
             // 
             // GraphControl
             // 
@@ -352,7 +352,7 @@ namespace GraphSound
             }
         }
 
-        private void toolStripMenuItem1_Click(object sender, EventArgs e)
+        private void removeMarkToolStripMenuItem_Click(object sender, EventArgs e)
         {
             if (MarkN > -1)
             {
