@@ -141,8 +141,7 @@ namespace SoundUtils {
 			
 			for (int i = start; i <= end - PausePieceSize; i += PausePieceSize)
 			{
-				int[] y = new int[PausePieceSize];
-				y = Sound.GetSegments(i, i + PausePieceSize);
+				int[] y = Sound.GetSegments(i, i + PausePieceSize);
 				dev = CommonCS.Calculations.Deviation(y);
 				CommonCS.Logger.Trace(1, "Deviation: " + dev);
 				if (dev < dev0)
@@ -163,12 +162,10 @@ namespace SoundUtils {
             try
             {
                 CommonCS.Logger.OpenTraceFile();
-                bool DetectPause;
                 List<int> pauses = new List<int>();
                 int PausePieceSize = (int)(1.0 * PauseWindow / 1000 * Sound.SamplingRate);
                 CommonCS.Logger.Trace(4, "Sound loaded\nSampling rate: " + Sound.SamplingRate + "\nNumber of samples: " + Sound.Length);
 
-                pauses = new List<int>();
                 // Estimation happens only when Deviation is 0, and the estimate is kept for later
                 // splits.
                 if (Deviation == 0)
@@ -176,8 +173,7 @@ namespace SoundUtils {
                 // Windows do not overlap. A tail shorter than one window is not scanned here.
                 for (int i = 0; i <= Sound.Length - PausePieceSize; i += PausePieceSize)
                 {
-                    int[] y = new int[PausePieceSize];
-                    y = Sound.GetSegments(i, i + PausePieceSize);
+                    int[] y = Sound.GetSegments(i, i + PausePieceSize);
                     double Dev = 0;
 
                     if (Sound.SamplingRate >= 22050)
@@ -211,9 +207,8 @@ namespace SoundUtils {
                 if (pauses.Count > 0)
                 {
                     /***********************               Last Pause                *******************/
-                    int[] lastPiece = new int[Sound.Length - (pauses[pauses.Count - 1] + PausePieceSize)];
                     // Checks the stretch after the last quiet window as one extra piece.
-                    lastPiece = Sound.GetSegments(pauses[pauses.Count - 1] + PausePieceSize, Sound.Length);
+                    int[] lastPiece = Sound.GetSegments(pauses[pauses.Count - 1] + PausePieceSize, Sound.Length);
                     if (CommonCS.Calculations.Deviation(lastPiece) < Deviation)
                     {
                         pauses.Add(pauses[pauses.Count - 1] + PausePieceSize);

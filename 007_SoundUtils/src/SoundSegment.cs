@@ -145,7 +145,6 @@ namespace SoundUtils {
 			NewSound[41] = LB[1];
 			NewSound[42] = LB[2];
 			NewSound[43] = LB[3];
-			byte[] val = new byte[Snd.NByteSempl];
 			int NewIndex = 44;
 			for (i = Start; i < End; i++)
             {
@@ -166,7 +165,6 @@ namespace SoundUtils {
         public void ExtractSegmentSound(LargeMySound Snd)
         {
 			byte[] NewSound = new byte[(End - Start) * Snd.NByteSempl + 44];
-			int[] intArray = new int[End - Start];
 
 			for (int i = 0; i < 40; i++)
 				NewSound[i] = Snd.Header[i];
@@ -177,15 +175,13 @@ namespace SoundUtils {
 			NewSound[41] = LB[1];
 			NewSound[42] = LB[2];
 			NewSound[43] = LB[3];
-			byte[] val = new byte[Snd.NByteSempl];
 			int NewIndex = 44;
 			// One int per sample. Each one is cut to its lowest NByteSempl bytes in little-endian
 			// order.
-			intArray = Snd.GetSegments(Start, End);
+			int[] intArray = Snd.GetSegments(Start, End);
 			for (int i = Start; i < End; i++)
 			{
-				byte[] x = new byte[Snd.NByteSempl];
-				x = BitConverter.GetBytes(intArray[i - Start]);
+				byte[] x = BitConverter.GetBytes(intArray[i - Start]);
 				for (int j = 0; j < Snd.NByteSempl; j++)
 				{
 					if (NewIndex + j < NewSound.Length)
@@ -223,8 +219,7 @@ namespace SoundUtils {
 					Sound.Samples[i] = (Sound.Samples[i] / lVolume) * volume;
 					System.Array.Copy(Sound.SoundArray, NewArray, 44);
 
-					byte[] x = new byte[Sound.NByteSempl];
-					x = BitConverter.GetBytes(Sound.Samples[i]);
+					byte[] x = BitConverter.GetBytes(Sound.Samples[i]);
 					// Only the sample's own bytes, and only for the samples the data holds.
 					if (44 + (i + 1) * Sound.NByteSempl <= NewArray.Length)
 						System.Array.Copy(x, 0, NewArray, 44 + i*Sound.NByteSempl, Sound.NByteSempl);

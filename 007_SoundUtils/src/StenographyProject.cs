@@ -162,17 +162,17 @@ namespace SoundUtils
                     {
                         segmentVolume = Convert.ToInt32(SegmentNode["volume"].InnerText);
                     }
-                    SoundSegment temp = new SoundSegment(begin, end);
-                    temp.PlainText = plaintext;
+                    SoundSegment segment = new SoundSegment(begin, end);
+                    segment.PlainText = plaintext;
                     // With no rtf element, the plain text is wrapped in a minimal RTF document
                     // with a codepage 1251 font table.
                     if (string.IsNullOrEmpty(rtftext))
-                        temp.Rtf = @"{\rtf1\ansi\ansicpg1251\deff0{\fonttbl{\f0\fnil\fcharset204 Microsoft Sans Serif;}}" + plaintext + "}";
+                        segment.Rtf = @"{\rtf1\ansi\ansicpg1251\deff0{\fonttbl{\f0\fnil\fcharset204 Microsoft Sans Serif;}}" + plaintext + "}";
                     else
-                        temp.Rtf = rtftext;
+                        segment.Rtf = rtftext;
                     // The segment has no sound yet, so the Volume setter's rescaling does nothing
                     // here and only the value is stored.
-                    temp.Volume = segmentVolume;
+                    segment.Volume = segmentVolume;
                     
                     // A missing or unknown status leaves NotStarted. Locked is never restored from
                     // a file.
@@ -180,14 +180,14 @@ namespace SoundUtils
                     {
                         switch (SegmentNode["status"].InnerText)
                         {
-                            case "Finished": temp.Status = SoundSegment.StatusEnum.Finished; break;
-                            case "NotStarted": temp.Status = SoundSegment.StatusEnum.NotStarted; break;
-                            case "Problem": temp.Status = SoundSegment.StatusEnum.Problem; break;
-                            case "Started": temp.Status = SoundSegment.StatusEnum.Started; break;
-                            default: temp.Status = SoundSegment.StatusEnum.NotStarted; break;
+                            case "Finished": segment.Status = SoundSegment.StatusEnum.Finished; break;
+                            case "NotStarted": segment.Status = SoundSegment.StatusEnum.NotStarted; break;
+                            case "Problem": segment.Status = SoundSegment.StatusEnum.Problem; break;
+                            case "Started": segment.Status = SoundSegment.StatusEnum.Started; break;
+                            default: segment.Status = SoundSegment.StatusEnum.NotStarted; break;
                         }
                     }
-                    Record.Segments.Add(temp);
+                    Record.Segments.Add(segment);
                 }
             }
             catch (Exception e)
