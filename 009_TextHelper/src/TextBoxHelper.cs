@@ -30,7 +30,7 @@ namespace TextHelper
     public class TextBoxHelper : ITextBoxHelper
     {
         /// <summary>
-        /// Minimum typed length before completion runs. The handler below uses the literal 3.
+        /// Minimum typed length before completion runs.
         /// </summary>
         private const int   ACTIVE_ON   = 3;
         ListBox mFloater;
@@ -99,38 +99,38 @@ namespace TextHelper
                 hideSimilarsList();
 
                     int end = ((TextBoxBase)sender).SelectionStart;
-                    int ned = ((TextBoxBase)sender).SelectionStart;
+                    int start = ((TextBoxBase)sender).SelectionStart;
 
                     for (int x = end-1; x >= 0; x--)
                     {
                         if (((TextBoxBase)sender).Text[x] == ' ')
                         {
-                            ned = x + 1;
+                            start = x + 1;
                             break;
                         }
                         else if (x == 0)
                         {
-                            ned = x; 
+                            start = x; 
                             break;
                         
                         }
                         else if (((TextBoxBase)sender).Text[x-1] == '\n')
                         {
-                            ned = x;     
+                            start = x;     
                             break;
                         }
                     }
 
-                    // With the caret at 7 in "say hello" and the space at 3, ned is 4 and mWritten
+                    // With the caret at 7 in "say hello" and the space at 3, start is 4 and mWritten
                     // is "hel".
-                    mWritten = ((TextBoxBase)sender).Text.Substring(ned,end-ned);
+                    mWritten = ((TextBoxBase)sender).Text.Substring(start,end-start);
 
-                    if (mWritten.Length >=3)
+                    if (mWritten.Length >= ACTIVE_ON)
 
                         mAT.autoFill(mWritten);
      
                     if (mFloater != null)
-                        if (mWritten.Length >= 3)
+                        if (mWritten.Length >= ACTIVE_ON)
                             fillList(ref mFloater);
             }
         }
@@ -250,9 +250,9 @@ namespace TextHelper
         //mTextBox.GotFocus
         private void my_box_GotFocus(object sender, EventArgs e)
         {
-            // Replays the key typed while the list had focus. Backspace (8) deletes the char
+            // Replays the key typed while the list had focus. Backspace deletes the char
             // before the caret; any other key is inserted. A null char means none is pending.
-            if (mKey == 08)
+            if (mKey == (char)Keys.Back)
             {
                 mTextBox.Select(mTextBox.SelectionStart - 1, 1);
                 mTextBox.SelectedText = "";
@@ -290,13 +290,13 @@ namespace TextHelper
         {
             // Printable keys and backspace are saved for my_box_GotFocus and return focus to the
             // text box. Enter inserts the selected word; anything else closes the list.
-            if (e.KeyChar >= ' ' && e.KeyChar <= char.MaxValue || e.KeyChar == 08)
+            if (e.KeyChar >= ' ' && e.KeyChar <= char.MaxValue || e.KeyChar == (char)Keys.Back)
             {
                 
                 mKey = e.KeyChar;
                 mTextBox.Focus();
             }
-            else if (e.KeyChar == 13 && mFloater.Items.Count > 0)
+            else if (e.KeyChar == (char)Keys.Enter && mFloater.Items.Count > 0)
             {
                     insertWord();
             }
@@ -313,14 +313,14 @@ namespace TextHelper
         /// </summary>
         private void insertWord()
         {
-            int he = mTextBox.SelectionStart;
+            int caret = mTextBox.SelectionStart;
             int word_hits = mAT.getLetterHits();
-            int go = he + mFloater.SelectedItem.ToString().Remove(0, word_hits).Length;
+            int newCaret = caret + mFloater.SelectedItem.ToString().Remove(0, word_hits).Length;
 
             // Assigning Text resets the caret, so it is restored afterwards from the saved
             // position.
-            mTextBox.Text = mTextBox.Text.Insert(he, mFloater.SelectedItem.ToString().Remove(0, word_hits));
-            mTextBox.SelectionStart = go;
+            mTextBox.Text = mTextBox.Text.Insert(caret, mFloater.SelectedItem.ToString().Remove(0, word_hits));
+            mTextBox.SelectionStart = newCaret;
             mTextBox.ScrollToCaret();
             mTextBox.Focus();
         }

@@ -29,7 +29,7 @@ namespace TextHelper.TextEngine
                 if (  (x is String) && (y is String)  )
                 {
 
-                    return Comparer.Default.Compare(Convert.ToInt32(x.ToString().Length), Convert.ToInt32(y.ToString().Length));                
+                    return Comparer.Default.Compare(x.ToString().Length, y.ToString().Length);                
                 }
                 else
                 {
@@ -37,12 +37,12 @@ namespace TextHelper.TextEngine
                 }
             }
             /// <summary>
-            /// Only a top list (mZeroStart) gets the 65536 child buckets; the children stay empty,
+            /// Only a top list (zeroStart) gets the 65536 child buckets; the children stay empty,
             /// flat lists.
             /// </summary>
-            public StringList(bool mZeroStart)
+            public StringList(bool zeroStart)
             {
-                if (mZeroStart)
+                if (zeroStart)
                 {
                     for (int item=0;item<MAX_TREE;item++)
                         base.Add(new StringList(false));
@@ -64,12 +64,11 @@ namespace TextHelper.TextEngine
             /// </summary>
             public int Add(Object value)
             {
-                int ret = ((ArrayList)this[((char)value.ToString()[0])]).Add(value);
-                return ret;
+                return ((ArrayList)this[value.ToString()[0]]).Add(value);
             }
             public new void Remove(Object value)
             {
-                ((ArrayList)this[((char)value.ToString()[0])]).Remove(value);
+                ((ArrayList)this[value.ToString()[0]]).Remove(value);
             }
 
         } 
@@ -116,11 +115,11 @@ namespace TextHelper.TextEngine
             // Short words report as already existing, so callers never add them.
             if (string_to_check.Length >= AutoText.SMALLEST_WORD)
             {
-                for (int i = 0; i < ((StringList)mWords[((char)string_to_check[0])]).Count; i++)
+                for (int i = 0; i < ((StringList)mWords[string_to_check[0]]).Count; i++)
                 {
-                    if (((StringList)mWords[((char)string_to_check[0])])[i].ToString().Length == string_to_check.Length)
+                    if (((StringList)mWords[string_to_check[0]])[i].ToString().Length == string_to_check.Length)
                     {
-                        if ( ((StringList)mWords[((char)string_to_check[0])])[i].ToString() == string_to_check)
+                        if ( ((StringList)mWords[string_to_check[0]])[i].ToString() == string_to_check)
                         {
                             return true;
                         }
@@ -166,7 +165,7 @@ namespace TextHelper.TextEngine
             // lowercased first char is searched.
             mSimilar = mSimilars = -1;
             if (text_to_match != string.Empty)
-                if (((StringList)mWords[((char)text_to_match.ToLower()[0])]).Count > 0)
+                if (((StringList)mWords[text_to_match.ToLower()[0]]).Count > 0)
                     return autoText(text_to_match, 0);
                 else
                     return "";
@@ -200,15 +199,15 @@ namespace TextHelper.TextEngine
         {
             // Resumes the scan just past the last match. If no later match moved mSimilars, it is
             // reset to -1 so the next call starts from the top.
-            if (((StringList)mWords[((char)text_to_match.ToLower()[0])]).Count > 0)
+            if (((StringList)mWords[text_to_match.ToLower()[0]]).Count > 0)
             {
-                int temp = mSimilars;
-                string temp3 = autoText(text_to_match, mSimilars + 1);
+                int previousSimilars = mSimilars;
+                string match = autoText(text_to_match, mSimilars + 1);
 
-                if (temp == mSimilars)
+                if (previousSimilars == mSimilars)
                     mSimilars = -1;
 
-                return temp3;
+                return match;
             }
             else return "";
         }
@@ -219,14 +218,14 @@ namespace TextHelper.TextEngine
         private string autoText(string text, int start)
         {
             int WordHits = 0;
-            for (int i = start; i < ((StringList)mWords[((char)text.ToLower()[0])]).Count; i++)//Start looking
+            for (int i = start; i < ((StringList)mWords[text.ToLower()[0]]).Count; i++)//Start looking
             {             
-                int WordLength = ((StringList)mWords[((char)text.ToLower()[0])])[i].ToString().Length;
-                string WordItem = ((StringList)mWords[((char)text.ToLower()[0])])[i].ToString();
+                int WordLength = ((StringList)mWords[text.ToLower()[0]])[i].ToString().Length;
+                string WordItem = ((StringList)mWords[text.ToLower()[0]])[i].ToString();
                 int hits = 0;
                 if ((text.Length + BIGGER) <= WordLength)
                 {
-                    hits = checkLetters(text, WordItem.ToString());
+                    hits = checkLetters(text, WordItem);
                     if (WordHits < hits)
                     {
                         WordHits = hits;
