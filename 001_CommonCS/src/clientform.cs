@@ -27,7 +27,7 @@ namespace CommonCS
         {
             this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
             this.ClientSize = new System.Drawing.Size(292, 262);
-            this.Name = "ServerForm";
+            this.Name = "ClientForm";
             this.Load += new EventHandler(this.ClientForm_Load);
         }
         #endregion

@@ -114,29 +114,29 @@ namespace CommonVB
 
         private void ExtractWavHeader()
         {
-            char[] s;
-            long p, q;
-            char[] ss;
-            byte[] r;
+            char[] dataTag;
+            long dataSizePosition, fmtSizePosition;
+            char[] riffTag;
+            byte[] fmt;
             int j, k;
-            q = LocateChunk("fmt ");
-            if (q == -1L)
+            fmtSizePosition = LocateChunk("fmt ");
+            if (fmtSizePosition == -1L)
                 throw new Exception("Invalid Wav file. No fmt section");
-            WavRdr.BaseStream.Position = q;
-            r = WavRdr.ReadBytes(20);
-            // Offsets in r count from the fmt size field: 4 format tag, 6 channels, 8 sampling
+            WavRdr.BaseStream.Position = fmtSizePosition;
+            fmt = WavRdr.ReadBytes(20);
+            // Offsets in fmt count from the fmt size field: 4 format tag, 6 channels, 8 sampling
             // rate, 12 bytes per second, 16 block align.
-            _NChanels = BitConverter.ToInt16(r, 6);
+            _NChanels = BitConverter.ToInt16(fmt, 6);
             // This is the block align, meaning bytes per frame across all channels, so 16-bit
             // stereo gives 4.
-            _NByteSempl = BitConverter.ToInt16(r, 16);
-            _SamplingRate = BitConverter.ToInt32(r, 8);
-            _NByteSec = BitConverter.ToInt32(r, 12);
-            _WavFormat = BitConverter.ToInt16(r, 4);
-            p = LocateChunk("data");
-            if (p == -1L)
+            _NByteSempl = BitConverter.ToInt16(fmt, 16);
+            _SamplingRate = BitConverter.ToInt32(fmt, 8);
+            _NByteSec = BitConverter.ToInt32(fmt, 12);
+            _WavFormat = BitConverter.ToInt16(fmt, 4);
+            dataSizePosition = LocateChunk("data");
+            if (dataSizePosition == -1L)
                 throw new Exception("Invalid Wav file. No data section");
-            WavRdr.BaseStream.Position = p;
+            WavRdr.BaseStream.Position = dataSizePosition;
             // Data size divided by block align gives the frame count, e.g. 176400 / 4 = 44100
             // frames.
             _Length = checked((int)Math.Round((double)WavRdr.ReadInt32() / (double)_NByteSempl));
@@ -144,24 +144,24 @@ namespace CommonVB
             if (_Length == 0)
                 _Length = checked((int)Math.Round((double)(WavRdr.BaseStream.Length - 44L) / (double)_NByteSempl));
             // Skips the 4-byte data size field, so sample reads begin at the first frame.
-            _DataStart = checked(p + 4L);
+            _DataStart = checked(dataSizePosition + 4L);
             // The RIFF size slot here and the data size slot below are filled with space bytes,
             // not counts.
-            ss = "RIFF    WAVEfmt ".ToCharArray();
+            riffTag = "RIFF    WAVEfmt ".ToCharArray();
             j = 0;
             do
             {
-                _Header[j] = BitConverter.GetBytes(ss[j])[0];
+                _Header[j] = BitConverter.GetBytes(riffTag[j])[0];
                 j = checked(j + 1);
             }
             while (j <= 15);
             // Copies the fmt size field and the 16-byte fmt body into header bytes 16 to 35.
-            Array.Copy(r, 0, _Header, 16, r.Length);
-            s = "data    ".ToCharArray();
+            Array.Copy(fmt, 0, _Header, 16, fmt.Length);
+            dataTag = "data    ".ToCharArray();
             k = 0;
             do
             {
-                _Header[checked(36 + k)] = BitConverter.GetBytes(s[k])[0];
+                _Header[checked(36 + k)] = BitConverter.GetBytes(dataTag[k])[0];
                 k = checked(k + 1);
             }
             while (k <= 7);

@@ -449,16 +449,16 @@ namespace CommonVB
             //Озвучка с паузами
             if (this._SegmentsArray != null)
             {
-                int Brk = 0;
+                int PieceStart = 0;
                 int Counter = 0;
                 byte[] TempSound = null;
-                // Brk adds up to the start offset of each piece. With [1044, 500, 300] it copies
+                // PieceStart adds up to the start offset of each piece. With [1044, 500, 300] it copies
                 // 500 bytes from 1044, then 300 bytes from 1544.
                 for (Counter = 0; Counter <= this._SegmentsArray.Length - 2; Counter++)
                 {
                     TempSound = new byte[this._SegmentsArray[Counter + 1]];
-                    Brk = Brk + this._SegmentsArray[Counter];
-                    Array.Copy(this._SoundArray, Brk, TempSound, 0, this._SegmentsArray[Counter + 1]);
+                    PieceStart = PieceStart + this._SegmentsArray[Counter];
+                    Array.Copy(this._SoundArray, PieceStart, TempSound, 0, this._SegmentsArray[Counter + 1]);
                     //Массив с одним сегментом
                     PlaySound(TempSound, System.IntPtr.Zero, SND_MEMORY);
                 }
